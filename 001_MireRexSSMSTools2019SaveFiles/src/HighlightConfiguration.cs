@@ -1,4 +1,3 @@
-using MireRex.SSMSTools2019.Components.Global;
 using Newtonsoft.Json;
 using System;
 using System.Drawing;

@@ -10,7 +10,6 @@ using System.Windows;
 using Newtonsoft.Json;
 
 using MireRex.SSMSTools2019.DataAccess;
-using MireRex.SSMSTools2019.Classes;
 
 namespace MireRex.SSMSTools2019.SaveFiles.Data
 {

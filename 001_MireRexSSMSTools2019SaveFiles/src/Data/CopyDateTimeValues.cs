@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Newtonsoft.Json;
 
-using MireRex.SSMSTools2019.Classes;
 
 namespace MireRex.SSMSTools2019.SaveFiles.Data
 {

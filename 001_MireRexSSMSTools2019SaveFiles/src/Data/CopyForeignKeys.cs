@@ -5,7 +5,6 @@ using System.Windows;
 
 using Newtonsoft.Json;
 using MireRex.SSMSTools2019.DataAccess;
-using MireRex.SSMSTools2019.Classes;
 using System.Reflection;
 using System.Data;
 using System.IO;

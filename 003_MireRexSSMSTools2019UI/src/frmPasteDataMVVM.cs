@@ -2295,8 +2295,8 @@ namespace MireRex.SSMSTools2019.UI
             SqlCommand command = null;
             try
             {
-                CreatingForeingKeysMaximum = 1;
-                CreatingForeingKeysValue = 0;
+                CreatingCheckConstraintsMaximum = 1;
+                CreatingCheckConstraintsValue = 0;
 
                 if (_checkConstraintsList != null)
                 {
@@ -2928,7 +2928,6 @@ namespace MireRex.SSMSTools2019.UI
                 isSuccessfull = compressor.Decompress(FileForDecompressing, _temporaryFilesPath, true);
                 _loadingStatusPage.DecompressionProgressValue = _loadingStatusPage.DecompressionProgressMaximum;
                 DoEvents();
-                isSuccessfull = true;
             }
             catch (Exception)
             {

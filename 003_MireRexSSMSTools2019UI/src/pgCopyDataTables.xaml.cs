@@ -21,7 +21,7 @@ namespace MireRex.SSMSTools2019.UI
     }
     /// <summary>
     /// DataContext must be a frmCopyDataMVVM, because MVVMData casts it to that type and the XAML
-    /// binds FileLocation, CompressionLevel, UseEncryption and TablesList on it.
+    /// binds FinalFileLocation, CompressLevel, UseEncryption and TablesList on it.
     /// </summary>
     public pgCopyDataTables(Object DataContext) : this()
     {

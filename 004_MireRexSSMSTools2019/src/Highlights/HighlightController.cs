@@ -862,8 +862,7 @@ namespace MireRex.SSMSTools2019.Highlights
         }
 
         /// <summary>
-        /// Goes through ApplyStyleMarker, so whatever text is currently selected is also added to
-        /// every marker that already has texts, and then each of those markers is redrawn.
+        /// Redraws every marker that already has texts, without adding the current selection.
         /// </summary>
         private void ApplyStyleMarkers()
         {
@@ -872,7 +871,7 @@ namespace MireRex.SSMSTools2019.Highlights
 
                 for (int MarkerID = STYLE_MARKER_ONE_ADORNMENT_POSITION; MarkerID <= STYLE_MARKER_TEN_ADORNMENT_POSITION; MarkerID++)
                 {
-                    if (_selectedTexts[MarkerID].Count > 0) { ApplyStyleMarker(MarkerID); }
+                    if (_selectedTexts[MarkerID].Count > 0) { ApplyStyleMarkerInternal(MarkerID); }
                 }
             }
             catch (Exception ex) { throw ex; }

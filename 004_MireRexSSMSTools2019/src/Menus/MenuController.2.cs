@@ -62,7 +62,7 @@ namespace MireRex.SSMSTools2019.Menus
                 // length of "Server=" itself, so the server value begins right after the equals
                 // sign. This assumes the connection string contains both "Server=" and a later
                 // ";".
-                s_ServerName = cs_Connection.Substring(cs_Connection.IndexOf("Server=") + 7, cs_Connection.IndexOf(";", cs_Connection.IndexOf("Server=") + 7) - 7);
+                s_ServerName = cs_Connection.Substring(cs_Connection.IndexOf("Server=") + 7, cs_Connection.IndexOf(";", cs_Connection.IndexOf("Server=") + 7) - (cs_Connection.IndexOf("Server=") + 7));
 
                 // The paste form receives every SQL resource script it runs for discovery and
                 // creation. The argument order must match the frmPasteData constructor.
@@ -538,7 +538,7 @@ namespace MireRex.SSMSTools2019.Menus
                 // form can change the shared values that later CRUD runs will see.
                 f_CRUD = new frmCRUDCreation(ref _crudConditions,
                                              ref Constants.DEFAULT_HEADER,
-                                             Database,
+                                             ConnectionString,
                                              Schema,
                                              Table,
                                              Properties.Resources.CRUDColumns,

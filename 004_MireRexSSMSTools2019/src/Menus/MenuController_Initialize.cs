@@ -81,6 +81,7 @@ namespace MireRex.SSMSTools2019.Menus
                     _oemController = new List<ObjectExplorerMenuController>();
                     _oeThreeViewController = new ObjectExplorerTreeViewController();
                     _crudConditions = new CRUDConfiguration();
+                    _crudConditions.Load();
                     // From here on, any change to the highlight configuration refreshes the marker
                     // button icons through OnHighlightConfigurationUpdated.
                     Constants.HIGHLIGHT_CONFIGURATION.OnConfigurationUpdated +=
@@ -184,12 +185,8 @@ namespace MireRex.SSMSTools2019.Menus
 
             try
             {
-                // While this flag is true, OnHighlightConfigurationUpdated does not reload the
-                // highlight configuration before refreshing the icons.
-                _isHighlightConfigurationOpen = true;
                 _fhc = new frmHeaderConfiguration();
                 _fhc.StartWindow(ref Constants.DEFAULT_HEADER, _package, Resources.MMGearIcon);
-                _isHighlightConfigurationOpen = false;
             }
 
             catch (Exception e)
@@ -208,9 +205,13 @@ namespace MireRex.SSMSTools2019.Menus
 
             try
             {
+                // While this flag is true, OnHighlightConfigurationUpdated does not reload the
+                // highlight configuration before refreshing the icons.
+                _isHighlightConfigurationOpen = true;
                 _fhc = new frmHighlightConfiguration();
                 _fhc.StartWindow(_package, Resources.MMGearIcon,
                     ref Constants.HIGHLIGHT_CONFIGURATION);
+                _isHighlightConfigurationOpen = false;
             }
 
             catch (Exception e)

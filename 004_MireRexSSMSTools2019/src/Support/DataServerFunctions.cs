@@ -107,11 +107,11 @@ namespace MireRex.SSMSTools2019.Support {
 
             try {
                 // Expects a caption like "file - server.database (user ...)": text after the first
-                // " - ", then after the last dot, cut before the first parenthesis. With no "("
-                // the Substring call throws.
+                // " - ", cut before the first parenthesis, then after the last dot, so a dot in the
+                // user name is not taken. With no "(" the Substring call throws.
                 Caption = Caption.Substring(Caption.IndexOf(" - ") + 3);
-                dbName = Caption.Substring(Caption.LastIndexOf(".") + 1);
-                dbName = dbName.Substring(0, dbName.IndexOf("(")).Trim();
+                dbName = Caption.Substring(0, Caption.IndexOf("("));
+                dbName = dbName.Substring(dbName.LastIndexOf(".") + 1).Trim();
             } catch (Exception ex) {
                 throw ex;
             }

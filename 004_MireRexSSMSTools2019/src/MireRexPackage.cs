@@ -4,6 +4,7 @@ using System.ComponentModel.Design;
 using System.Globalization;
 using System.Windows.Forms;
 using System.Threading;
+using Thread = System.Threading.Thread;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;

@@ -10,7 +10,6 @@ using MireRex.SSMSTools2019.Support;
 using MireRex.SSMSTools2019.UI;
 using PoorMansTSqlFormatterLib;
 using PoorMansTSqlFormatterLib.Formatters;
-using SqlWorkbench.Interfaces;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -74,113 +74,113 @@ namespace MireRex.SSMSTools2019.Menus
         /// Handles for the query editor text markers, one apply button for each of markers one to
         /// ten. Keeping the handles lets the buttons be reached again after the menus are built.
         /// </summary>
-        static private CommandBarControl btnApplyStyleMarkerOne = null;
-        static private CommandBarControl btnApplyStyleMarkerTwo = null;
-        static private CommandBarControl btnApplyStyleMarkerThree = null;
-        static private CommandBarControl btnApplyStyleMarkerFour = null;
-        static private CommandBarControl btnApplyStyleMarkerFive = null;
-        static private CommandBarControl btnApplyStyleMarkerSix = null;
-        static private CommandBarControl btnApplyStyleMarkerSeven = null;
-        static private CommandBarControl btnApplyStyleMarkerEight = null;
-        static private CommandBarControl btnApplyStyleMarkerNine = null;
-        static private CommandBarControl btnApplyStyleMarkerTen = null;
+        static private CommandBarButton btnApplyStyleMarkerOne = null;
+        static private CommandBarButton btnApplyStyleMarkerTwo = null;
+        static private CommandBarButton btnApplyStyleMarkerThree = null;
+        static private CommandBarButton btnApplyStyleMarkerFour = null;
+        static private CommandBarButton btnApplyStyleMarkerFive = null;
+        static private CommandBarButton btnApplyStyleMarkerSix = null;
+        static private CommandBarButton btnApplyStyleMarkerSeven = null;
+        static private CommandBarButton btnApplyStyleMarkerEight = null;
+        static private CommandBarButton btnApplyStyleMarkerNine = null;
+        static private CommandBarButton btnApplyStyleMarkerTen = null;
 
         /// <summary>
         /// The remove buttons match the apply buttons one to one, and one more button removes every
         /// marker at once.
         /// </summary>
-        static private CommandBarControl btnRemoveStyleMarkerOne = null;
-        static private CommandBarControl btnRemoveStyleMarkerTwo = null;
-        static private CommandBarControl btnRemoveStyleMarkerThree = null;
-        static private CommandBarControl btnRemoveStyleMarkerFour = null;
-        static private CommandBarControl btnRemoveStyleMarkerFive = null;
-        static private CommandBarControl btnRemoveStyleMarkerSix = null;
-        static private CommandBarControl btnRemoveStyleMarkerSeven = null;
-        static private CommandBarControl btnRemoveStyleMarkerEight = null;
-        static private CommandBarControl btnRemoveStyleMarkerNine = null;
-        static private CommandBarControl btnRemoveStyleMarkerTen = null;
-        static private CommandBarControl btnRemoveAllStyleMarkers = null;
+        static private CommandBarButton btnRemoveStyleMarkerOne = null;
+        static private CommandBarButton btnRemoveStyleMarkerTwo = null;
+        static private CommandBarButton btnRemoveStyleMarkerThree = null;
+        static private CommandBarButton btnRemoveStyleMarkerFour = null;
+        static private CommandBarButton btnRemoveStyleMarkerFive = null;
+        static private CommandBarButton btnRemoveStyleMarkerSix = null;
+        static private CommandBarButton btnRemoveStyleMarkerSeven = null;
+        static private CommandBarButton btnRemoveStyleMarkerEight = null;
+        static private CommandBarButton btnRemoveStyleMarkerNine = null;
+        static private CommandBarButton btnRemoveStyleMarkerTen = null;
+        static private CommandBarButton btnRemoveAllStyleMarkers = null;
 
         /// <summary>
         /// The results grid groups that follow repeat the same pattern for cells, columns and rows:
         /// ten apply buttons, ten remove buttons and one remove-all button each.
         /// </summary>
-        static private CommandBarControl btnGridStyleMarkerRemoveAll = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerOne = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerTwo = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerThree = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerFour = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerFive = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerSix = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerSeven = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerEight = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerNine = null;
-        static private CommandBarControl btnApplyGridCellStyleMarkerTen = null;
+        static private CommandBarButton btnGridStyleMarkerRemoveAll = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerOne = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerTwo = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerThree = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerFour = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerFive = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerSix = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerSeven = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerEight = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerNine = null;
+        static private CommandBarButton btnApplyGridCellStyleMarkerTen = null;
 
-        static private CommandBarControl btnRemoveGridCellStyleMarkerOne = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerTwo = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerThree = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerFour = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerFive = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerSix = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerSeven = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerEight = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerNine = null;
-        static private CommandBarControl btnRemoveGridCellStyleMarkerTen = null;
-        static private CommandBarControl btnRemoveAllGridCellStyleMarkers = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerOne = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerTwo = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerThree = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerFour = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerFive = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerSix = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerSeven = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerEight = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerNine = null;
+        static private CommandBarButton btnRemoveGridCellStyleMarkerTen = null;
+        static private CommandBarButton btnRemoveAllGridCellStyleMarkers = null;
 
         /// <summary>
         /// Column markers are a separate set of buttons from cell markers, so marker one on a
         /// column and marker one on a cell are distinct menu entries.
         /// </summary>
-        static private CommandBarControl btnApplyGridColumnStyleMarkerOne = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerTwo = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerThree = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerFour = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerFive = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerSix = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerSeven = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerEight = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerNine = null;
-        static private CommandBarControl btnApplyGridColumnStyleMarkerTen = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerOne = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerTwo = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerThree = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerFour = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerFive = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerSix = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerSeven = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerEight = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerNine = null;
+        static private CommandBarButton btnApplyGridColumnStyleMarkerTen = null;
 
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerOne = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerTwo = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerThree = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerFour = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerFive = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerSix = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerSeven = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerEight = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerNine = null;
-        static private CommandBarControl btnRemoveGridColumnStyleMarkerTen = null;
-        static private CommandBarControl btnRemoveAllGridColumnStyleMarkers = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerOne = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerTwo = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerThree = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerFour = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerFive = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerSix = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerSeven = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerEight = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerNine = null;
+        static private CommandBarButton btnRemoveGridColumnStyleMarkerTen = null;
+        static private CommandBarButton btnRemoveAllGridColumnStyleMarkers = null;
 
         /// <summary>
         /// Row markers have the same ten-plus-ten-plus-one layout as the cell and column groups.
         /// </summary>
-        static private CommandBarControl btnApplyGridRowStyleMarkerOne = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerTwo = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerThree = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerFour = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerFive = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerSix = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerSeven = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerEight = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerNine = null;
-        static private CommandBarControl btnApplyGridRowStyleMarkerTen = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerOne = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerTwo = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerThree = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerFour = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerFive = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerSix = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerSeven = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerEight = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerNine = null;
+        static private CommandBarButton btnApplyGridRowStyleMarkerTen = null;
 
-        static private CommandBarControl btnRemoveGridRowStyleMarkerOne = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerTwo = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerThree = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerFour = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerFive = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerSix = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerSeven = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerEight = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerNine = null;
-        static private CommandBarControl btnRemoveGridRowStyleMarkerTen = null;
-        static private CommandBarControl btnRemoveAllGridRowStyleMarkers = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerOne = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerTwo = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerThree = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerFour = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerFive = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerSix = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerSeven = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerEight = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerNine = null;
+        static private CommandBarButton btnRemoveGridRowStyleMarkerTen = null;
+        static private CommandBarButton btnRemoveAllGridRowStyleMarkers = null;
 
         #endregion
     }

@@ -4,12 +4,12 @@ using Microsoft.VisualStudio.PlatformUI.Shell;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.TextManager.Interop;
-using SqlWorkbench.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Thread = System.Threading.Thread;
 
 namespace MireRex.SSMSTools2019.Regions
 {
@@ -272,7 +272,7 @@ namespace MireRex.SSMSTools2019.Regions
                     hiddenTextSession.Terminate();
 
                     hiddenRegions = new IVsEnumHiddenRegions[] { null };
-                    hiddenTextSession.EnumHiddenRegions((uint)FINDHIDDENREGION.FHR_ALL_REGIONS, 0, null, out hiddenRegions[0]);
+                    hiddenTextSession.EnumHiddenRegions((uint)FIND_HIDDEN_REGION_FLAGS.FHR_ALL_REGIONS, IntPtr.Zero, null, out hiddenRegions[0]);
                     // Regions are added in the expanded state (see the NewHiddenRegion
                     // conversion), so applying them again after an edit does not collapse sections
                     // the user is reading.
@@ -550,7 +550,7 @@ namespace MireRex.SSMSTools2019.Regions
             try
             {
                 hiddenRegion.dwBehavior = 0;
-                hiddenRegion.dwClient = RegionPosition.ID;
+                hiddenRegion.dwClient = (IntPtr)RegionPosition.ID;
                 hiddenRegion.dwState = (uint)HIDDEN_REGION_STATE.hrsExpanded;
                 hiddenRegion.iType = 0;
                 hiddenRegion.pszBanner = RegionPosition.Title;

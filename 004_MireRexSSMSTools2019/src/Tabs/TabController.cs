@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.VisualStudio.Platform.WindowManagement.DTE;
 using Microsoft.VisualStudio.PlatformUI.Shell;
 using System.Threading;
+using Thread = System.Threading.Thread;
 using System.Reflection;
 using EnvDTE80;
 using EnvDTE;

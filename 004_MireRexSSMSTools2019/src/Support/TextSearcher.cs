@@ -18,13 +18,13 @@ namespace MireRex.SSMSTools2019.Support
             try
             {
                 sbRegex = new StringBuilder();
-                // Each search character becomes its own range class followed by "{1}", so regex
-                // metacharacters in the search word match literally. Example: "a.b" gives
-                // "([a-a]{1}[.-.]{1}[b-b]{1})".
+                // Each search character becomes its own range class, written as a \u escape,
+                // followed by "{1}", so regex metacharacters (^, ], \ too) in the search word match
+                // literally. Example: "a.b" gives "([\u0061-\u0061]{1}[\u002E-\u002E]{1}[\u0062-\u0062]{1})".
                 sbRegex.Append("(");
                 foreach (char loopChar in SearchWord.ToCharArray())
                 {
-                    sbRegex.AppendFormat("[{0}-{0}]", loopChar.ToString());
+                    sbRegex.AppendFormat("[\\u{0:X4}-\\u{0:X4}]", (int)loopChar);
                     sbRegex.Append("{1}");
                 }
                 sbRegex.Append(")");

@@ -289,16 +289,16 @@ namespace MireRex.SSMSTools2019.Tabs
 
             try
             {
-                // The three branches exclude each other, so at most one search runs.
-                if (string.IsNullOrEmpty(Server) == false && string.IsNullOrEmpty(Database) == false && string.IsNullOrEmpty(User) == true)
+                // Each branch searches only while nothing is found, so the first match in this order wins.
+                if (string.IsNullOrEmpty(Server) == false && string.IsNullOrEmpty(Database) == false && searchResult == null)
                 {
                     searchResult = _windowConditions.Conditions.Find(item => item.Server == Server && item.Database == Database && item.User == "");
                 }
-                if (string.IsNullOrEmpty(Server) == false && string.IsNullOrEmpty(Database) == true && string.IsNullOrEmpty(User) == false)
+                if (string.IsNullOrEmpty(Server) == false && string.IsNullOrEmpty(User) == false && searchResult == null)
                 {
                     searchResult = _windowConditions.Conditions.Find(item => item.Server == Server && item.Database == "" && item.User == User);
                 }
-                if (string.IsNullOrEmpty(Server) == true && string.IsNullOrEmpty(Database) == false && string.IsNullOrEmpty(User) == false)
+                if (string.IsNullOrEmpty(Database) == false && string.IsNullOrEmpty(User) == false && searchResult == null)
                 {
                     searchResult = _windowConditions.Conditions.Find(item => item.Server == "" && item.Database == Database && item.User == User);
                 }

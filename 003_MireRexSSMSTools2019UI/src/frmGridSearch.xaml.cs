@@ -46,7 +46,7 @@ namespace MireRex.SSMSTools2019.UI
             _package = Package;
             _highlightConfiguration = HighlightConfiguration;
             _gridResultController = GridResultController;
-            this.Icon = IconConverter.ConvertToImageSorce(Icon);
+            this.Icon = Support.IconConverter.ConvertToImageSorce(Icon);
             this.ShowDialog();
         }
         private void OnCancelClick(System.Object sender, System.Windows.RoutedEventArgs e)

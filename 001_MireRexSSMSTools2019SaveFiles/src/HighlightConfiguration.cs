@@ -2520,7 +2520,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
         /// Serializes the byte arrays and the enabled flag under their short keys. Members marked
         /// JsonIgnore, which include the icons, brushes, colours and time stamp, are left out.
         /// </summary>
-        private string ToJson()
+        public string ToJson()
         {
             string Result = null;
 

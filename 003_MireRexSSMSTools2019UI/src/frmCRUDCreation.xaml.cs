@@ -92,7 +92,7 @@ namespace MireRex.SSMSTools2019.UI
                 _columns = new CRUDColumns(_connectionString, _crudColumnsScript).ToList(_schema, _table);
                 this.dgColumns.ItemsSource = _columns;
 
-                schemas = new Schema(_connectionString, _schemasScript).ToList().Select(s => s.SchemaName).ToList();
+                schemas = new Schema(_connectionString, _schemasScript).ToList().Where(s => !s.IsMicrosoftSchema).Select(s => s.SchemaName).ToList();
                 if (!schemas.Contains(_schema))
                 {
                     schemas.Insert(0, _schema);

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 using MireRex.SSMSTools2019.SaveFiles;
 using MireRex.SSMSTools2019.UI.Data;
 
-[assembly: InternalsVisibleTo("MireRex.SSMSTools2019.Tests")]
 namespace MireRex.SSMSTools2019.UI
 {
     /// <summary>

@@ -70,6 +70,21 @@ namespace MireRex.SSMSTools2019.Tests {
         }
 
         [Fact]
+        public void CRUDConfigurationLoadsWhatWasSaved() {
+            string file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "MireRex.SSMSTools2019", "CRUDConfiguration.json");
+            string before = File.Exists(file) ? File.ReadAllText(file) : null;
+            try {
+                new CRUDConfiguration { IsCreateWithGO = false, DeleteStartsWith = "del_" }.Save();
+                CRUDConfiguration loaded = new CRUDConfiguration();
+                loaded.Load();
+                Assert.False(loaded.IsCreateWithGO);
+                Assert.Equal("del_", loaded.DeleteStartsWith);
+            } finally {
+                if (before == null) File.Delete(file); else File.WriteAllText(file, before);
+            }
+        }
+
+        [Fact]
         public void CompleteHeaderWrapsTheTextInRegionMarkers() {
             DefaultHeader header = new DefaultHeader { HeaderRegionName = "Header", HeaderText = "-- Author: me" };
             Assert.Equal("/*region Header*/\r\n-- Author: me\r\n/*endregion*/", header.CompleteHeader);

@@ -49,7 +49,7 @@ namespace MireRex.SSMSTools2019.Tests {
             DataServerFunctions.SplitObject("Orders", out database, out schema, out table);
             Assert.Equal(new[] { "", "dbo", "Orders" }, new[] { database, schema, table });
 
-            Assert.Equal("AdventureWorks", DataServerFunctions.GetDatabaseNameFromCaption("SQLQuery1.sql - SRV01.corp.AdventureWorks (CORP\\ana (53))"));
+            Assert.Equal("AdventureWorks", DataServerFunctions.GetDatabaseNameFromCaption("SQLQuery1.sql - SRV01.corp.AdventureWorks (CORP\\john.doe (53))"));
         }
 
         [Fact]

@@ -241,7 +241,7 @@ namespace MireRex.SSMSTools2019.Menus
 
             try
             {
-                // The configuration is reloaded only when neither the header dialog nor the export
+                // The configuration is reloaded only when neither the highlight dialog nor the export
                 // and import dialog has the flag set. When it is set, the icons come from the
                 // configuration as it is in memory.
                 if (!_isHighlightConfigurationOpen)

@@ -10,6 +10,7 @@ using Microsoft.SqlServer.Management.Smo.RegSvrEnum;
 using Microsoft.SqlServer.Management.UI.VSIntegration;
 using Microsoft.SqlServer.Management.UI.VSIntegration.Editors;
 using Microsoft.VisualStudio.Text;
+using Microsoft.VisualStudio.TextManager.Interop;
 using MireRex.SSMSTools2019.Menus;
 using MireRex.SSMSTools2019.SaveFiles;
 using MireRex.SSMSTools2019.Support;
@@ -34,6 +35,30 @@ namespace MireRex.SSMSTools2019.Tests {
         }
 
         [Fact]
+        public void PackageStartsOnlyInThisManagementStudioVersion() {
+            MireRexPackage package = (MireRexPackage)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MireRexPackage));
+            FieldInfo application = typeof(MireRexPackage).GetField("_applicationObject", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo isForThisVersion = typeof(MireRexPackage).GetMethod("IsForThisSSMSVersion", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<string, string, bool> starts = (name, version) => {
+                application.SetValue(package, Fake<DTE2>.Of((member, args) => member == "get_Name" ? name : member == "get_Version" ? version : null));
+                return (bool)isForThisVersion.Invoke(package, null);
+            };
+
+            Assert.True(starts("Microsoft SQL Server Management Studio", "2018.0150.18118.0"));
+            Assert.False(starts("Microsoft SQL Server Management Studio", "2017.0140.17289.0"));
+            Assert.False(starts("Microsoft Visual Studio", "2018.0150.18118.0"));
+        }
+
+        [Fact]
+        public void SqlRegionsCanBeCollapsed() {
+            NewHiddenRegion region = (NewHiddenRegion)new MireRex.SSMSTools2019.Regions.RegionPosition { ID = 3, Title = "#region Totals", StartLine = 2, EndLine = 9 };
+            Assert.Equal((int)HIDDEN_REGION_TYPE.hrtCollapsible, region.iType);
+            Assert.Equal((uint)HIDDEN_REGION_BEHAVIOR.hrbEditorControlled, region.dwBehavior);
+            Assert.Equal((uint)HIDDEN_REGION_STATE.hrsExpanded, region.dwState);
+            Assert.Equal("#region Totals", region.pszBanner);
+        }
+
+        [Fact]
         public void SelectionAndCaptionGiveDatabaseSchemaAndObject() {
             // As the table information and CRUD buttons read a selection in a query window.
             string table = "SELECT * FROM Sales.dbo.Orders (nolock);";
@@ -50,6 +75,7 @@ namespace MireRex.SSMSTools2019.Tests {
             Assert.Equal(new[] { "", "dbo", "Orders" }, new[] { database, schema, table });
 
             Assert.Equal("AdventureWorks", DataServerFunctions.GetDatabaseNameFromCaption("SQLQuery1.sql - SRV01.corp.AdventureWorks (CORP\\john.doe (53))"));
+            Assert.Equal("master", DataServerFunctions.GetDatabaseNameFromCaption("SQLQuery1.sql - (local).master (sa (54))"));
         }
 
         [Fact]

@@ -1249,6 +1249,8 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 _lastUpdatedTime = WorkConfig.LastUpdatedTime;
 
+                _isSelectionHighlightColorEnabled = WorkConfig.IsSelectionHighlightColorEnabled;
+
                 _selectionHighlight = WorkConfig.SelectionHighlight;
 
                 _styleMarkerOne = WorkConfig.StyleMarkerOne;

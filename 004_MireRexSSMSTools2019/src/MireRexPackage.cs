@@ -177,9 +177,9 @@ namespace MireRex.SSMSTools2019
         }
 
         /// <summary>
-        /// Activates only for the Management Studio application whose DTE version parses in en-US
-        /// as at least 2018.0150 and below 2019, for example "2018.0150.18118.0"; any failure means
-        /// false.
+        /// Activates only for the Management Studio application whose DTE version's first two parts
+        /// parse in en-US as at least 2018.0150 and below 2019, for example "2018.0150.18118.0";
+        /// any failure means false.
         /// </summary>
         private bool IsForThisSSMSVersion()
         {
@@ -192,9 +192,9 @@ namespace MireRex.SSMSTools2019
                 {
 				    if (_applicationObject.Name.Equals("Microsoft SQL Server Management Studio", StringComparison.InvariantCultureIgnoreCase))
 				    {
-					    // The en-US culture keeps '.' as the decimal separator whatever the user's
-					    // locale is.
-					    ssmsVersion = Convert.ToDecimal(_applicationObject.Version, new CultureInfo("en-US"));
+					    // The first two parts ("2018.0150") in the en-US culture, which keeps '.' as
+					    // the decimal separator whatever the user's locale is.
+					    ssmsVersion = Convert.ToDecimal(string.Join(".", _applicationObject.Version.Split('.'), 0, 2), new CultureInfo("en-US"));
 					    if (ssmsVersion >= 2018.0150M && ssmsVersion < 2019M)
 					    {
 						    returnData = true;

@@ -664,7 +664,8 @@ namespace MireRex.SSMSTools2019.Highlights
 
         /// <summary>
         /// Redraws every occurrence of the stored selection text across the whole snapshot. Empty,
-        /// whitespace-only and single-punctuation selections only clear the layer.
+        /// whitespace-only and single-punctuation selections, or a switched-off selection
+        /// highlight, only clear the layer.
         /// </summary>
         private void ColorizeSelection()
         {
@@ -675,7 +676,8 @@ namespace MireRex.SSMSTools2019.Highlights
             try
             {
 
-                if (_selectedTexts[SELECTION_HIGHLIGHT_ADORNMENT_POSITION].Count > 0 &&
+                if (Constants.HIGHLIGHT_CONFIGURATION.IsSelectionHighlightColorEnabled &&
+                   _selectedTexts[SELECTION_HIGHLIGHT_ADORNMENT_POSITION].Count > 0 &&
                    string.IsNullOrEmpty(_selectedTexts[SELECTION_HIGHLIGHT_ADORNMENT_POSITION][0]) == false &&
                    string.IsNullOrWhiteSpace(_selectedTexts[SELECTION_HIGHLIGHT_ADORNMENT_POSITION][0]) == false &&
                    IsValidText(_selectedTexts[SELECTION_HIGHLIGHT_ADORNMENT_POSITION][0]))

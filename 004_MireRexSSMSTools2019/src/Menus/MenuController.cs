@@ -450,9 +450,11 @@ namespace MireRex.SSMSTools2019.Menus
                         if (!string.IsNullOrEmpty(Reader.GetString(PARAMETER_MODE_Idx)))
                         {
                             // The comparison is exact and case-sensitive. Only "OUT" and "INOUT"
-                            // are put into the trailing SELECT.
+                            // arguments are marked OUTPUT and put into the trailing SELECT.
                             if (Reader.GetString(PARAMETER_MODE_Idx) == "OUT" || Reader.GetString(PARAMETER_MODE_Idx) == "INOUT")
                             {
+                                strMembers.Append(" OUTPUT");
+
                                 if (strOutputMembers.ToString().Length > 0)
                                     strOutputMembers.Append(", \r\n");
 

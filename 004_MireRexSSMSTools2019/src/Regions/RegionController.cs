@@ -549,10 +549,10 @@ namespace MireRex.SSMSTools2019.Regions
 
             try
             {
-                hiddenRegion.dwBehavior = 0;
+                hiddenRegion.dwBehavior = (uint)HIDDEN_REGION_BEHAVIOR.hrbEditorControlled;
                 hiddenRegion.dwClient = (IntPtr)RegionPosition.ID;
                 hiddenRegion.dwState = (uint)HIDDEN_REGION_STATE.hrsExpanded;
-                hiddenRegion.iType = 0;
+                hiddenRegion.iType = (int)HIDDEN_REGION_TYPE.hrtCollapsible;
                 hiddenRegion.pszBanner = RegionPosition.Title;
                 hiddenRegion.tsHiddenText.iStartLine = RegionPosition.StartLine;
                 hiddenRegion.tsHiddenText.iStartIndex = RegionPosition.StartIndex;

@@ -107,10 +107,11 @@ namespace MireRex.SSMSTools2019.Support {
 
             try {
                 // Expects a caption like "file - server.database (user ...)": text after the first
-                // " - ", cut before the first parenthesis, then after the last dot, so a dot in the
-                // user name is not taken. With no "(" the Substring call throws.
+                // " - ", cut before the first " (", then after the last dot, so neither a dot in the
+                // user name nor a server such as "(local)" is taken. With no " (" the Substring call
+                // throws.
                 Caption = Caption.Substring(Caption.IndexOf(" - ") + 3);
-                dbName = Caption.Substring(0, Caption.IndexOf("("));
+                dbName = Caption.Substring(0, Caption.IndexOf(" ("));
                 dbName = dbName.Substring(dbName.LastIndexOf(".") + 1).Trim();
             } catch (Exception ex) {
                 throw ex;

@@ -75,9 +75,11 @@ namespace MireRex.SSMSTools2019.Tests {
             Assert.Equal("0,1", At(controller.FindPreviousInColumn("apple", true, false, false, false, false, 1, 1)));
             Assert.Equal(1, controller.FindCount("apple", true, false, false, false, false, 2, null));
             Assert.Equal(1, controller.FindCount("apple", true, false, false, false, false, null, 2));
-            // A new search starts at column 0: it runs in the selected cell's column, from the row given.
+            // A new search starts at column 0: it runs in the selected cell's column, from the row
+            // given, or in the selected cell's row.
             grid.SelectCell(2, 2, false);
             Assert.Equal("0,2", At(controller.FindNextInColumn("apple", true, false, false, false, false, 0, 0)));
+            Assert.Equal("2,1", At(controller.FindNextInRow("apple", true, false, false, false, false, 0, 0)));
         }
 
         [Fact]
@@ -119,11 +121,12 @@ namespace MireRex.SSMSTools2019.Tests {
         public void ColoursAreStoredPaintedListedAndRemovedByColour() {
             System.Windows.Media.Color red = System.Windows.Media.Colors.Red, blue = System.Windows.Media.Colors.Blue;
             GridResultController controller = NewController(out ResultsGrid grid);
-            Assert.True(controller.SetCellsBackground(new List<GridResultSelectCell> { new GridResultSelectCell(0, 1) }, red, false));
-            controller.SetColumnsBackground(new[] { 2 }, blue);
+            // The row-number column 0 takes no marker.
+            Assert.True(controller.SetCellsBackground(new List<GridResultSelectCell> { new GridResultSelectCell(0, 1), new GridResultSelectCell(1, 0) }, red, false));
+            controller.SetColumnsBackground(new[] { 0, 2 }, blue);
             controller.SetRowsBackground(new long[] { 1 }, red);
             Assert.Equal(new[] { "0,0=" + red }, controller.GetCellDefinedBackgroundColors().Select(item => item.Key[0] + "," + item.Key[1] + "=" + item.Value));
-            Assert.Equal(blue, controller.GetColumnDefinedBackgroundColors()[1]);
+            Assert.Equal(new[] { "1=" + blue }, controller.GetColumnDefinedBackgroundColors().Select(item => item.Key + "=" + item.Value));
             Assert.Equal(red, controller.GetRowDefinedBackgroundColors()[1]);
             using (System.Drawing.Bitmap bitmap = controller.GetPrintScreen()) {
                 // Cell (row 0, column 1) is drawn at x 100..200, y 20..40 under the header row.

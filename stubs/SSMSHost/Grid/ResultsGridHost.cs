@@ -6,7 +6,6 @@ namespace SSMSHost.Grid {
     public static class ResultsGridHost {
         private static readonly Dictionary<string, ResultsGrid> _grids = new Dictionary<string, ResultsGrid>();
         public static void Register(string WindowName, ResultsGrid Grid) { lock (_grids) _grids[WindowName] = Grid; }
-        public static void Unregister(string WindowName) { lock (_grids) _grids.Remove(WindowName); }
         /// <summary>
         /// The grid of the window, or null when the window shows none.
         /// </summary>

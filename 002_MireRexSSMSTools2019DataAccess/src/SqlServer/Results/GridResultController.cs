@@ -111,19 +111,23 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             return FindFirst(grid, GetSearch(Text, Normal, Regex, Extended, MatchCase, WholeWord), Math.Min(Row * columnCount + Column - 1, grid.RowCount * columnCount - 1), 0, -1);
         }
         /// <summary>
-        /// The first match in row Row after column Column; null when none.
+        /// The first match in row Row after column Column; null when none. A new search starts at
+        /// column 0, the row-number column: it then runs in the selected cell's row, as the column
+        /// search runs in the selected cell's column.
         /// </summary>
         public GridResultSelectCell FindNextInRow(string Text, bool Normal, bool Regex, bool Extended, bool MatchCase, bool WholeWord, long Row, int Column) {
             ResultsGrid grid = Grid;
-            if (grid is null || Row < 0 || Row >= grid.RowCount) return null;
+            long row = GetSearchRow(grid, Row, Column);
+            if (grid is null || row < 0 || row >= grid.RowCount) return null;
             long columnCount = grid.ColumnCount;
-            return FindFirst(grid, GetSearch(Text, Normal, Regex, Extended, MatchCase, WholeWord), Row * columnCount + Math.Max(Column + 1, 0), Row * columnCount + columnCount - 1, 1);
+            return FindFirst(grid, GetSearch(Text, Normal, Regex, Extended, MatchCase, WholeWord), row * columnCount + Math.Max(Column + 1, 0), row * columnCount + columnCount - 1, 1);
         }
         public GridResultSelectCell FindPreviousInRow(string Text, bool Normal, bool Regex, bool Extended, bool MatchCase, bool WholeWord, long Row, int Column) {
             ResultsGrid grid = Grid;
-            if (grid is null || Row < 0 || Row >= grid.RowCount) return null;
+            long row = GetSearchRow(grid, Row, Column);
+            if (grid is null || row < 0 || row >= grid.RowCount) return null;
             long columnCount = grid.ColumnCount;
-            return FindFirst(grid, GetSearch(Text, Normal, Regex, Extended, MatchCase, WholeWord), Row * columnCount + Math.Min(Column - 1, columnCount - 1), Row * columnCount, -1);
+            return FindFirst(grid, GetSearch(Text, Normal, Regex, Extended, MatchCase, WholeWord), row * columnCount + Math.Min(Column - 1, columnCount - 1), row * columnCount, -1);
         }
         /// <summary>
         /// The first match in column Column below row Row; null when none. The search window
@@ -180,6 +184,14 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             if (Column > 0) return Column;
             return Grid.CurrentCell.HasValue ? Grid.CurrentCell.Value.Column : -1;
         }
+        /// <summary>
+        /// The row a row search runs in: Row itself, or the selected cell's row when Column is the
+        /// row-number column 0; -1 when there is none.
+        /// </summary>
+        private static long GetSearchRow(ResultsGrid Grid, long Row, int Column) {
+            if (Grid is null || Column > 0) return Row;
+            return Grid.CurrentCell.HasValue ? Grid.CurrentCell.Value.Row : -1;
+        }
         private static bool IsMatch(ResultsGrid Grid, System.Text.RegularExpressions.Regex Search, long Row, int Column) {
             string value = Grid.GetCellText(Row, Column);
             return value is object && Search.IsMatch(value);
@@ -219,7 +231,8 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             if (grid is null || Cells is null) return false;
             if (_cellPaintStorage is null) _cellPaintStorage = new List<GridResultCellPaintStorage>();
             if (ClearPrevious) RemoveCells(item => true);
-            foreach (GridResultSelectCell cell in Cells) {
+            // The row-number column 0 holds no data, so it takes no marker.
+            foreach (GridResultSelectCell cell in Cells.Where(item => item.ColumnIndex > 0)) {
                 RemoveCells(item => item.RowIndex == cell.RowIndex && item.ColumnIndex == cell.ColumnIndex);
                 _cellPaintStorage.Add(new GridResultCellPaintStorage(cell.ColumnIndex, cell.RowIndex, BackgroundColor));
             }
@@ -230,7 +243,7 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             ResultsGrid grid = Grid;
             if (grid is null || Columns is null) return false;
             if (_columnPaintStorage is null) _columnPaintStorage = new List<GridResultColumnPaintStorage>();
-            foreach (int column in Columns) {
+            foreach (int column in Columns.Where(item => item > 0)) {
                 RemoveColumns(item => item.ColumnIndex == column);
                 _columnPaintStorage.Add(new GridResultColumnPaintStorage(column, BackgroundColor));
             }

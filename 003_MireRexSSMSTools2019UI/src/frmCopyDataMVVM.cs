@@ -3909,21 +3909,21 @@ namespace MireRex.SSMSTools2019.UI
         }
 
         /// <summary>
-        /// When several dependencies refer to the same function, the code entries for it end up
-        /// with the ID of the last dependency in the list.
+        /// _functionCodeList holds one code entry per dependency, in the same order, so each entry
+        /// takes the ID of the dependency at its own position, even when several dependencies
+        /// refer to the same function.
         /// </summary>
         private void SetTableFunctionDependenciesID()
         {
+            int position = 0;
             try
             {
                 MetaDataTableFunctionDependenciesIDMaximum = _tableFunctionDependenciesList.Count;
                 MetaDataTableFunctionDependenciesIDValue = 0;
                 foreach (CopyTableFunctionDependencies copyTableFunctionDependencies in _tableFunctionDependenciesList)
                 {
-                    foreach (CopyFunctionCode copyFunctionCodeItem in _functionCodeList.FindAll(item => item.FunctionSchema == copyTableFunctionDependencies.FunctionSchema && item.FunctionName == copyTableFunctionDependencies.FunctionName))
-                    {
-                        copyFunctionCodeItem.TableFunctionDependencyID = copyTableFunctionDependencies.TableFunctionDependencyID;
-                    }
+                    _functionCodeList[position].TableFunctionDependencyID = copyTableFunctionDependencies.TableFunctionDependencyID;
+                    position += 1;
                     MetaDataTableFunctionDependenciesIDValue += 1;
                 }
             }

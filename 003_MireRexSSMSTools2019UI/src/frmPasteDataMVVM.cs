@@ -3053,7 +3053,6 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     DesimplifyingFilesValue = DesimplifyingFilesMaximum;
                 }
-                isSuccessfull = true;
             }
             catch (Exception ex)
             {
@@ -4379,13 +4378,12 @@ namespace MireRex.SSMSTools2019.UI
             bool isSuccessfull = false;
             try
             {
-                if (_checkConstraintsList != null)
+                // GetReferenciedCheckConstraints creates the list when needed and keeps what a
+                // Specified page already loaded, with its ticks.
+                foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables tItem in
+                    _tablesList.FindAll(item => item.IncludeCheckConstraints))
                 {
-                    foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables tItem in
-                        _tablesList.FindAll(item => item.IncludeCheckConstraints))
-                    {
-                        GetReferenciedCheckConstraints(tItem.TableSchemaID, tItem.TableID);
-                    }
+                    GetReferenciedCheckConstraints(tItem.TableSchemaID, tItem.TableID);
                 }
 
                 if (_checkConstraintsList != null)
@@ -4471,7 +4469,9 @@ namespace MireRex.SSMSTools2019.UI
             bool isSuccessfull = false;
             try
             {
-                _foreignKeysList = new List<MireRex.SSMSTools2019.SaveFiles.Data.CopyForeignKeys>();
+                // A list already loaded by the Specified page keeps its ticks.
+                if (_foreignKeysList == null)
+                    _foreignKeysList = new List<MireRex.SSMSTools2019.SaveFiles.Data.CopyForeignKeys>();
 
                 if (_foreignKeysList != null)
                 {
@@ -4543,13 +4543,12 @@ namespace MireRex.SSMSTools2019.UI
             bool isSuccessfull = false;
             try
             {
-                if (_indexesList != null)
+                // GetReferenciedIndex creates the list when needed and keeps what a
+                // Specified page already loaded, with its ticks.
+                foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables tItem in
+                    _tablesList.FindAll(item => item.IncludeIndex))
                 {
-                    foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables tItem in
-                        _tablesList.FindAll(item => item.IncludeIndex))
-                    {
-                        GetReferenciedIndex(tItem.TableSchemaID, tItem.TableID);
-                    }
+                    GetReferenciedIndex(tItem.TableSchemaID, tItem.TableID);
                 }
 
                 if (_indexesList != null)

@@ -230,10 +230,10 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             ResultsGrid grid = Grid;
             if (grid is null || Cells is null) return false;
             if (_cellPaintStorage is null) _cellPaintStorage = new List<GridResultCellPaintStorage>();
-            if (ClearPrevious) RemoveCells(item => true);
+            if (ClearPrevious) Remove(_cellPaintStorage, item => true);
             // The row-number column 0 holds no data, so it takes no marker.
             foreach (GridResultSelectCell cell in Cells.Where(item => item.ColumnIndex > 0)) {
-                RemoveCells(item => item.RowIndex == cell.RowIndex && item.ColumnIndex == cell.ColumnIndex);
+                Remove(_cellPaintStorage, item => item.RowIndex == cell.RowIndex && item.ColumnIndex == cell.ColumnIndex);
                 _cellPaintStorage.Add(new GridResultCellPaintStorage(cell.ColumnIndex, cell.RowIndex, BackgroundColor));
             }
             Repaint(grid);
@@ -244,7 +244,7 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             if (grid is null || Columns is null) return false;
             if (_columnPaintStorage is null) _columnPaintStorage = new List<GridResultColumnPaintStorage>();
             foreach (int column in Columns.Where(item => item > 0)) {
-                RemoveColumns(item => item.ColumnIndex == column);
+                Remove(_columnPaintStorage, item => item.ColumnIndex == column);
                 _columnPaintStorage.Add(new GridResultColumnPaintStorage(column, BackgroundColor));
             }
             Repaint(grid);
@@ -255,7 +255,7 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             if (grid is null || Rows is null) return false;
             if (_rowPaintStorage is null) _rowPaintStorage = new List<GridResultRowPaintStorage>();
             foreach (long row in Rows) {
-                RemoveRows(item => item.RowIndex == row);
+                Remove(_rowPaintStorage, item => item.RowIndex == row);
                 _rowPaintStorage.Add(new GridResultRowPaintStorage(row, BackgroundColor));
             }
             Repaint(grid);
@@ -267,21 +267,21 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
         public bool RemoveCellBackgraoundByColor(System.Windows.Media.Color BackgroundColor) {
             ResultsGrid grid = Grid;
             if (grid is null) return false;
-            RemoveCells(item => item.BackgroundColor == BackgroundColor);
+            Remove(_cellPaintStorage, item => item.BackgroundColor == BackgroundColor);
             Repaint(grid);
             return true;
         }
         public bool RemoveColumnBackgraoundByColor(System.Windows.Media.Color BackgroundColor) {
             ResultsGrid grid = Grid;
             if (grid is null) return false;
-            RemoveColumns(item => item.BackgroundColor == BackgroundColor);
+            Remove(_columnPaintStorage, item => item.BackgroundColor == BackgroundColor);
             Repaint(grid);
             return true;
         }
         public bool RemoveRowBackgraoundByColor(System.Windows.Media.Color BackgroundColor) {
             ResultsGrid grid = Grid;
             if (grid is null) return false;
-            RemoveRows(item => item.BackgroundColor == BackgroundColor);
+            Remove(_rowPaintStorage, item => item.BackgroundColor == BackgroundColor);
             Repaint(grid);
             return true;
         }
@@ -313,20 +313,13 @@ namespace MireRex.SSMSTools2019.DataAccess.SqlServer.Results {
             }
             return ret;
         }
-        private void RemoveCells(Predicate<GridResultCellPaintStorage> Match) {
-            if (_cellPaintStorage is null) return;
-            foreach (GridResultCellPaintStorage item in _cellPaintStorage.FindAll(Match)) item.Dispose();
-            _cellPaintStorage.RemoveAll(item => item.IsDisposed);
-        }
-        private void RemoveColumns(Predicate<GridResultColumnPaintStorage> Match) {
-            if (_columnPaintStorage is null) return;
-            foreach (GridResultColumnPaintStorage item in _columnPaintStorage.FindAll(Match)) item.Dispose();
-            _columnPaintStorage.RemoveAll(item => item.IsDisposed);
-        }
-        private void RemoveRows(Predicate<GridResultRowPaintStorage> Match) {
-            if (_rowPaintStorage is null) return;
-            foreach (GridResultRowPaintStorage item in _rowPaintStorage.FindAll(Match)) item.Dispose();
-            _rowPaintStorage.RemoveAll(item => item.IsDisposed);
+        /// <summary>
+        /// Disposes the stored colours that match and drops them from Storage.
+        /// </summary>
+        private static void Remove<T>(List<T> Storage, Predicate<T> Match) where T : GridResultPaintStorage {
+            if (Storage is null) return;
+            foreach (T item in Storage.FindAll(Match)) item.Dispose();
+            Storage.RemoveAll(item => item.IsBaseDisposed);
         }
         private void Repaint(ResultsGrid Grid) {
             Grid.CellBackground = GetCellBackground;

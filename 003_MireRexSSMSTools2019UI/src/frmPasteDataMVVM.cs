@@ -4469,17 +4469,12 @@ namespace MireRex.SSMSTools2019.UI
             bool isSuccessfull = false;
             try
             {
-                // A list already loaded by the Specified page keeps its ticks.
-                if (_foreignKeysList == null)
-                    _foreignKeysList = new List<MireRex.SSMSTools2019.SaveFiles.Data.CopyForeignKeys>();
-
-                if (_foreignKeysList != null)
+                // GetReferenciedForeignKeys creates the list when needed and keeps what a
+                // Specified page already loaded, with its ticks.
+                foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables tItem in
+                    _tablesList.FindAll(item => item.IncludeForeignKeys))
                 {
-                    foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables tItem in
-                        _tablesList.FindAll(item => item.IncludeForeignKeys))
-                    {
-                        GetReferenciedForeignKeys(tItem.TableSchemaID, tItem.TableID);
-                    }
+                    GetReferenciedForeignKeys(tItem.TableSchemaID, tItem.TableID);
                 }
 
                 if (_foreignKeysList != null)

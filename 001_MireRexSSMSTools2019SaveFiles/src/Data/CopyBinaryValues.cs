@@ -102,8 +102,8 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
         }
 
         /// <summary>
-        /// Returns null if the folder does not exist and a new empty instance if the file is
-        /// missing. A null or empty path uses Constants.TemporaryPath.
+        /// Returns a new empty instance if the folder or the file does not exist. A null or empty
+        /// path uses Constants.TemporaryPath.
         /// </summary>
         public static CopyBinaryValues Load(string DestinationPath)
         {
@@ -126,6 +126,10 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                     {
                         m_CopyBinaryValues = new CopyBinaryValues();
                     }
+                }
+                else
+                {
+                    m_CopyBinaryValues = new CopyBinaryValues();
                 }
             }
             catch (Exception ex)

@@ -100,8 +100,8 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
         }
 
         /// <summary>
-        /// Returns null if the folder does not exist and a new empty instance if the file is
-        /// missing. A null or empty path uses Constants.TemporaryPath.
+        /// Returns a new empty instance if the folder or the file does not exist. A null or empty
+        /// path uses Constants.TemporaryPath.
         /// </summary>
         public static CopyBooleanValues Load(string DestinationPath)
         {
@@ -124,6 +124,10 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                     {
                         m_CopyBooleanValues = new CopyBooleanValues();
                     }
+                }
+                else
+                {
+                    m_CopyBooleanValues = new CopyBooleanValues();
                 }
             }
             catch (Exception ex)

@@ -140,6 +140,10 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                         _retVal = new CopyDateTimeValues();
                     }
                 }
+                else
+                {
+                    _retVal = new CopyDateTimeValues();
+                }
             }
             catch (Exception)
             {

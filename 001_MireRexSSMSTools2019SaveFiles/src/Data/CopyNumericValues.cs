@@ -101,8 +101,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
         }
 
         /// <summary>
-        /// Returns null when the folder does not exist and an empty instance when only the file is
-        /// missing.
+        /// Returns an empty instance when the folder or the file is missing.
         /// </summary>
         public static CopyNumericValues Load(string DestinationPath)
         {
@@ -129,6 +128,10 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                     {
                         result = new CopyNumericValues();
                     }
+                }
+                else
+                {
+                    result = new CopyNumericValues();
                 }
             }
             catch (Exception ex)

@@ -101,7 +101,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
         }
 
         /// <summary>
-        /// Returns null if the folder is missing and an empty instance if only the file is missing.
+        /// Returns an empty instance if the folder or the file is missing.
         /// </summary>
         public static CopyStringValues Load(string DestinationPath)
         {
@@ -128,6 +128,10 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                     {
                         result = new CopyStringValues();
                     }
+                }
+                else
+                {
+                    result = new CopyStringValues();
                 }
             }
             catch (Exception ex)

@@ -49,9 +49,8 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 
             try
             {
-                // Ordinal, case-sensitive match; a null entry already in the list makes this call
-                // throw NullReferenceException when reached.
-                result = _values.FindIndex(item => item.Equals(Value));
+                // Ordinal, case-sensitive match; a null entry matches only a null value.
+                result = _values.FindIndex(item => string.Equals(item, Value));
 
                 if (result == -1)
                 {

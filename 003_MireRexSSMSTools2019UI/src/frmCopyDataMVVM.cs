@@ -2304,7 +2304,7 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     // The script is a format string: {0} receives the schema and {1} the table
                     // name.
-                    copyCheckConstraints = new CopyCheckConstraints(_connectionString, string.Format(_checkConstraintsScript, TableSchema, TableName));
+                    copyCheckConstraints = new CopyCheckConstraints(_connectionString, string.Format(_checkConstraintsScript, TableSchema?.Replace("'", "''"), TableName?.Replace("'", "''")));
                     _checkConstraintsInitialIndex = _checkConstraintsList.Count;
                     _checkConstraintsList.AddRange(copyCheckConstraints.ToList(TableSchema, TableName));
                     // If the table has no check constraints, both bounds go to -1 so that
@@ -2407,7 +2407,7 @@ namespace MireRex.SSMSTools2019.UI
                 }
                 if (!_indexesList.Exists(item => item.TableSchema == TableSchema && item.TableName == TableName))
                 {
-                    copyIndexes = new CopyIndexes(_connectionString, string.Format(_indexesSelectScript, TableSchema, TableName));
+                    copyIndexes = new CopyIndexes(_connectionString, string.Format(_indexesSelectScript, TableSchema?.Replace("'", "''"), TableName?.Replace("'", "''")));
                     _indexInitialIndex = _indexesList.Count;
                     _indexesList.AddRange(copyIndexes.ToList(TableSchema, TableName));
                     // An empty result sets both bounds to -1, so CurrentIndexesList yields an

@@ -599,7 +599,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
             {
                 _controller = new DbController(_connectionString);
 
-                _retVal = _controller.ToList<CopyForeignKeys>(String.Format(_selectScript, TableSchema, TableName));
+                _retVal = _controller.ToList<CopyForeignKeys>(String.Format(_selectScript, EscapeSqlLiteral(TableSchema), EscapeSqlLiteral(TableName)));
             }
             catch (Exception)
             {

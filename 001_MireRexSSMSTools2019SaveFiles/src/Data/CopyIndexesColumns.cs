@@ -437,7 +437,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                 // A new controller is made and disposed for every call, so no connection outlives
                 // the query.
                 controller = new DbController(_connectionString);
-                result = controller.ToList<CopyIndexesColumns>(string.Format(_selectScript, TableSchema, TableName, IndexName));
+                result = controller.ToList<CopyIndexesColumns>(string.Format(_selectScript, TableSchema?.Replace("'", "''"), TableName?.Replace("'", "''"), IndexName?.Replace("'", "''")));
             }
             catch (Exception ex)
             {

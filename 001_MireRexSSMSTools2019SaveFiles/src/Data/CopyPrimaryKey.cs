@@ -456,7 +456,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
             {
                 // One controller per call, disposed in finally even when the query fails.
                 controller = new DbController(_connectionString);
-                result = controller.ToList<CopyPrimaryKey>(string.Format(_selectScript, TableSchema, TableName));
+                result = controller.ToList<CopyPrimaryKey>(string.Format(_selectScript, TableSchema?.Replace("'", "''"), TableName?.Replace("'", "''")));
             }
             catch (Exception ex)
             {

@@ -363,8 +363,8 @@ SELECT @bIsFunctionExisting AS [bIsFunctionExisting];";
             try
             {
                 dbController = new DbController(this._connectionString);
-                // The names are inserted into the SQL text without escaping.
-                list = dbController.ToList<CopyTableFunctionDependencies>(string.Format(_selectScript, TableSchema, TableName));
+                // Single quotes in the names are doubled before they are inserted into the SQL text.
+                list = dbController.ToList<CopyTableFunctionDependencies>(string.Format(_selectScript, TableSchema?.Replace("'", "''"), TableName?.Replace("'", "''")));
             }
             catch (Exception ex)
             { throw ex; }

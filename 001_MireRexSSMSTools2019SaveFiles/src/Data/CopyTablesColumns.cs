@@ -942,7 +942,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
             {
                 DB = new DbController(_connectionString);
                 _retVal = DB.ToList<CopyTablesColumns>(
-                    string.Format(_selectScript, TableSchema, TableName));
+                    string.Format(_selectScript, EscapeLiteral(TableSchema), EscapeLiteral(TableName)));
             }
             catch (Exception Ex)
             {

@@ -458,7 +458,7 @@ namespace MireRex.SSMSTools2019.UI.Data
 
                 // _selectScript is a format string: {0} takes the schema and {1} the table name,
                 // e.g. "dbo" and "Orders". A null script throws here.
-                list = dbController.ToList<CRUDColumns>(string.Format(_selectScript, TableSchema, TableName));
+                list = dbController.ToList<CRUDColumns>(string.Format(_selectScript, TableSchema?.Replace("'", "''"), TableName?.Replace("'", "''")));
             }
             catch (Exception ex)
             {

@@ -64,8 +64,8 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 		}
 
 		/// <summary>
-		/// Not serialized, so after Load it is null unless set again; Save would then build a file
-		/// name with an empty schema.
+		/// Not serialized; Load sets it from its arguments so that Save builds the same file
+		/// name.
 		/// </summary>
 		[JsonIgnore]
 		public string TableSchema
@@ -268,6 +268,11 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 					{
 						fileContent = File.ReadAllText(fileContent);
 						returnValue = JsonConvert.DeserializeObject<CopyTableValues>(fileContent);
+						if (returnValue != null)
+						{
+							returnValue._tableSchema = TableSchema;
+							returnValue._tableName = TableName;
+						}
 					}
 				}
 			}

@@ -42,7 +42,7 @@ namespace MireRex.SSMSTools2019.Tests {
                 + "\t[Twice]  AS ([Id]*(2))\r\n);", script);
             // The temporary table for an existing table leaves the computed column out.
             string temporary = CopyTablesColumns.GetCreateTableScript(Columns(), true);
-            Assert.StartsWith("CREATE TABLE #MM_dboOrders(", temporary);
+            Assert.StartsWith("CREATE TABLE [#MM_dboOrders](", temporary);
             Assert.DoesNotContain("Twice", temporary);
         }
 

@@ -4849,8 +4849,8 @@ namespace MireRex.SSMSTools2019.UI
                         }
 
                         commandParameters.AppendFormat(
-                            "DELETE [MainTB] \r\nFROM [{3}].[{4}] [MainTB] \r\nWHERE \r\n\tNOT EXISTS(\r\n\t\tSELECT TOP 1 1\r\n\t\tFROM\r\n\t\t\t#MM_{0}{1} [tempTB]\r\n\t\tWHERE\r\n{2}\r\n\t);\r\n",
-                            TableSchema, TableName, columnParameters.ToString(),
+                            "DELETE [MainTB] \r\nFROM [{3}].[{4}] [MainTB] \r\nWHERE \r\n\tNOT EXISTS(\r\n\t\tSELECT TOP 1 1\r\n\t\tFROM\r\n\t\t\t[#MM_{0}{1}] [tempTB]\r\n\t\tWHERE\r\n{2}\r\n\t);\r\n",
+                            EscapeSqlIdentifier(TableSchema), EscapeSqlIdentifier(TableName), columnParameters.ToString(),
                             EscapeSqlIdentifier(TableSchema), EscapeSqlIdentifier(TableName));
 
                         command = new SqlCommand(commandParameters.ToString(), Connection);
@@ -5076,8 +5076,8 @@ namespace MireRex.SSMSTools2019.UI
                         }
 
                         commandParameters.AppendFormat(
-                            "INSERT INTO [{7}].[{8}] ({2})\r\nSELECT\r\n{3}\r\nFROM\r\n\t#MM_{0}{1} [tempTB]\r\nWHERE\r\n\tNOT EXISTS(\r\n\t\tSELECT TOP 1 1\r\n\t\tFROM\r\n\t\t\t[{7}].[{8}] [MainTB] \r\n\t\tWHERE\r\n{4}\r\n\t){5}{6};\r\n",
-                            TableSchema, TableName, columnListName.ToString(), columnListTableName.ToString(),
+                            "INSERT INTO [{7}].[{8}] ({2})\r\nSELECT\r\n{3}\r\nFROM\r\n\t[#MM_{0}{1}] [tempTB]\r\nWHERE\r\n\tNOT EXISTS(\r\n\t\tSELECT TOP 1 1\r\n\t\tFROM\r\n\t\t\t[{7}].[{8}] [MainTB] \r\n\t\tWHERE\r\n{4}\r\n\t){5}{6};\r\n",
+                            EscapeSqlIdentifier(TableSchema), EscapeSqlIdentifier(TableName), columnListName.ToString(), columnListTableName.ToString(),
                             columnListJoin.ToString(), ProcessRawDataForeingData(TableSchema, TableName), ProcessRawDataInsertUniqueData(TableSchema, TableName),
                             EscapeSqlIdentifier(TableSchema), EscapeSqlIdentifier(TableName));
 
@@ -5265,8 +5265,8 @@ namespace MireRex.SSMSTools2019.UI
                                     ColumnsList.FindAll(item => item.IsKey));
 
                                 commandParameters.AppendFormat(
-                                    "UPDATE [MainTB] \r\nSET\r\n{2}\r\nFROM \r\n\t[{6}].[{7}] [MainTB] \r\nINNER JOIN\r\n\t#MM_{0}{1} [tempTB]\r\nON\r\n{3}{4}{5};\r\n",
-                                    TableSchema, TableName, columnUpdate.ToString(), keyComparation.ToString(),
+                                    "UPDATE [MainTB] \r\nSET\r\n{2}\r\nFROM \r\n\t[{6}].[{7}] [MainTB] \r\nINNER JOIN\r\n\t[#MM_{0}{1}] [tempTB]\r\nON\r\n{3}{4}{5};\r\n",
+                                    EscapeSqlIdentifier(TableSchema), EscapeSqlIdentifier(TableName), columnUpdate.ToString(), keyComparation.ToString(),
                                     foreignKeyParameters, uniqueDataParameters,
                                     EscapeSqlIdentifier(TableSchema), EscapeSqlIdentifier(TableName));
 

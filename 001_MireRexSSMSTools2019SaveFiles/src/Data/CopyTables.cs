@@ -233,7 +233,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                 try
                 {
                     if (this.IsTableExisting)
-                        output = string.Format("DROP TABLE {0};", "#MM_" + TableSchema + TableName);
+                        output = string.Format("DROP TABLE [{0}];", EscapeIdentifier("#MM_" + TableSchema + TableName));
                 }
                 catch (Exception exc)
                 {

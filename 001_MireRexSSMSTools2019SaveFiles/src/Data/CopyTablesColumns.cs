@@ -548,7 +548,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                         if (IsTableExisting)
                         {
                             sbRetVal.AppendFormat("CREATE TABLE {0}({1}",
-                                string.Format("{0}", "#MM_" + _columnItem.TableSchema + _columnItem.TableName),
+                                string.Format("[{0}]", EscapeIdentifier("#MM_" + _columnItem.TableSchema + _columnItem.TableName)),
                                 "\r\n");
 
                             _isComputed = true;
@@ -734,16 +734,16 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                             if (hasIdentityColumn)
                             {
                                 sIDENTITY_INSERT_ON = string.Format(" SET IDENTITY_INSERT {0} {1};{2}{2}",
-                                    string.Format("{0}", "#MM_" + _columnItem.TableSchema + _columnItem.TableName),
+                                    string.Format("[{0}]", EscapeIdentifier("#MM_" + _columnItem.TableSchema + _columnItem.TableName)),
                                     "ON", "\r\n");
 
                                 sIDENTITY_INSERT_OFF = string.Format(" SET IDENTITY_INSERT {0} {1};{2}{2}",
-                                    string.Format("{0}", "#MM_" + _columnItem.TableSchema + _columnItem.TableName),
+                                    string.Format("[{0}]", EscapeIdentifier("#MM_" + _columnItem.TableSchema + _columnItem.TableName)),
                                     "OFF", "\r\n");
                             }
 
                             sbColumns.AppendFormat("INSERT INTO {0}(",
-                                string.Format("{0}", "#MM_" + _columnItem.TableSchema + _columnItem.TableName));
+                                string.Format("[{0}]", EscapeIdentifier("#MM_" + _columnItem.TableSchema + _columnItem.TableName)));
                         }
                         else
                         {

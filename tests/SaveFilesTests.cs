@@ -52,6 +52,10 @@ namespace MireRex.SSMSTools2019.Tests {
             Assert.Contains("SET @schemaName = 'sales'", script);
             Assert.Contains("IF((SELECT COUNT(*) FROM sys.schemas [S] WHERE [S].name = @schemaName) = 0)", script);
             Assert.Contains("EXEC('CREATE SCHEMA [sales];');", script);
+            // A quote in the name stays inside the literal and the dynamic SQL.
+            script = new Schema { SchemaName = "O'Neil" }.CreateScript;
+            Assert.Contains("SET @schemaName = 'O''Neil'", script);
+            Assert.Contains("EXEC('CREATE SCHEMA [O''Neil];');", script);
         }
 
         [Fact]

@@ -139,18 +139,20 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 
         /// <summary>
         /// The IF check on sys.schemas makes the script harmless to run again. CREATE SCHEMA goes
-        /// through EXEC because it has to be the only statement in its batch. SchemaName is put
-        /// into the literal and the dynamic SQL without escaping, and when it is null the name
-        /// becomes empty. The setter discards its value.
+        /// through EXEC because it has to be the only statement in its batch. SchemaName has its
+        /// quotes and closing brackets escaped for the literal and the dynamic SQL, and when it is
+        /// null the name becomes empty. The setter discards its value.
         /// </summary>
         [JsonIgnore, IgnoreDbField]
         public string CreateScript
         {
             get
             {
+                string _name = SchemaName ?? "";
                 return string.Format(
-                    "DECLARE @schemaName AS VARCHAR(128);\r\n\r\nSET @schemaName = '{0}'\r\n\r\nIF((SELECT COUNT(*) FROM sys.schemas [S] WHERE [S].name = @schemaName) = 0)\r\n\tBEGIN\r\n\t\tEXEC('CREATE SCHEMA [{0}];');\r\n\tEND",
-                    SchemaName
+                    "DECLARE @schemaName AS VARCHAR(128);\r\n\r\nSET @schemaName = '{0}'\r\n\r\nIF((SELECT COUNT(*) FROM sys.schemas [S] WHERE [S].name = @schemaName) = 0)\r\n\tBEGIN\r\n\t\tEXEC('CREATE SCHEMA [{1}];');\r\n\tEND",
+                    _name.Replace("'", "''"),
+                    _name.Replace("]", "]]").Replace("'", "''")
                 );
             }
             set { }

@@ -57,7 +57,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
         /// <summary>
         /// When this is false, OnFileUpdated skips exactly one change notification and then turns
-        /// it back on. Save and ReLoad clear it so that the write they cause is not reported as an
+        /// it back on. Save clears it so that the write it causes is not reported as an
         /// outside change.
         /// </summary>
         private bool _checkUpdated = true;
@@ -71,6 +71,8 @@ namespace MireRex.SSMSTools2019.SaveFiles
         /// ignored, including one in the first second after construction.
         /// </summary>
         private DateTime _lastEventRise = DateTime.Now;
+
+        private FileSystemWatcher _watchChanges = null;
 
         #endregion
 
@@ -1132,6 +1134,13 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 if (_styleMarkerTenIcon != null)
                     GC.ReRegisterForFinalize(_styleMarkerTenIcon);
 
+                if (_watchChanges != null)
+                    _watchChanges.Dispose();
+
+                foreach (Bitmap OwnedIcon in new Bitmap[] { _selectionHighlightIcon, _styleMarkerOneIcon, _styleMarkerTwoIcon, _styleMarkerThreeIcon, _styleMarkerFourIcon, _styleMarkerFiveIcon, _styleMarkerSixIcon, _styleMarkerSevenIcon, _styleMarkerEightIcon, _styleMarkerNineIcon, _styleMarkerTenIcon, _removeAllMarkersIcon })
+                    if (OwnedIcon != null)
+                        OwnedIcon.Dispose();
+
                 GC.ReRegisterForFinalize(_lastEventRise);
 
                 GC.ReRegisterForFinalize(this);
@@ -1241,11 +1250,12 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
             try
             {
-                // The temporary instance built by Load may start its own watcher. This flag only
-                // affects this instance's next notification.
-                _checkUpdated = false;
-
+                // The temporary instance built by Load may start its own watcher, which is released
+                // here. Reading causes no write, so the flag is left as Save set it.
                 WorkConfig = HighlightConfiguration.Load();
+
+                if (WorkConfig._watchChanges != null)
+                    WorkConfig._watchChanges.Dispose();
 
                 _lastUpdatedTime = WorkConfig.LastUpdatedTime;
 
@@ -2212,6 +2222,11 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 WatchChanges.Changed += OnFileUpdated;
 
                 WatchChanges.EnableRaisingEvents = true;
+
+                if (_watchChanges != null)
+                    _watchChanges.Dispose();
+
+                _watchChanges = WatchChanges;
             }
             catch (Exception Ex) { }
         }
@@ -2278,6 +2293,14 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 IconGraphics.DrawImage(Image, 0, 0);
             }
             catch (Exception Ex) { throw Ex; }
+            finally
+            {
+                if (IconGraphics != null)
+                    IconGraphics.Dispose();
+
+                if (IconBrush != null)
+                    IconBrush.Dispose();
+            }
         }
 
         /// <summary>
@@ -2332,6 +2355,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 IconGraphics.DrawImage(StyleMarkerOneIcon, 0, 0);
 
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
+
                 StyleMarkerTwoIcon = new Bitmap(6, 6);
 
                 IconGraphics = Graphics.FromImage(StyleMarkerTwoIcon);
@@ -2341,6 +2368,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 IconGraphics.FillRectangle(IconBrush, new RectangleF(0, 0, 6, 6));
 
                 IconGraphics.DrawImage(StyleMarkerTwoIcon, 0, 0);
+
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
 
                 StyleMarkerThreeIcon = new Bitmap(6, 6);
 
@@ -2352,6 +2383,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 IconGraphics.DrawImage(StyleMarkerThreeIcon, 0, 0);
 
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
+
                 StyleMarkerFourIcon = new Bitmap(6, 6);
 
                 IconGraphics = Graphics.FromImage(StyleMarkerFourIcon);
@@ -2361,6 +2396,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 IconGraphics.FillRectangle(IconBrush, new RectangleF(0, 0, 6, 6));
 
                 IconGraphics.DrawImage(StyleMarkerFourIcon, 0, 0);
+
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
 
                 StyleMarkerFiveIcon = new Bitmap(6, 6);
 
@@ -2372,6 +2411,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 IconGraphics.DrawImage(StyleMarkerFiveIcon, 0, 0);
 
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
+
                 StyleMarkerSixIcon = new Bitmap(6, 6);
 
                 IconGraphics = Graphics.FromImage(StyleMarkerSixIcon);
@@ -2381,6 +2424,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 IconGraphics.FillRectangle(IconBrush, new RectangleF(0, 0, 6, 6));
 
                 IconGraphics.DrawImage(StyleMarkerSixIcon, 0, 0);
+
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
 
                 StyleMarkerSevenIcon = new Bitmap(6, 6);
 
@@ -2392,6 +2439,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 IconGraphics.DrawImage(StyleMarkerSevenIcon, 0, 0);
 
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
+
                 StyleMarkerEightIcon = new Bitmap(6, 6);
 
                 IconGraphics = Graphics.FromImage(StyleMarkerEightIcon);
@@ -2401,6 +2452,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 IconGraphics.FillRectangle(IconBrush, new RectangleF(0, 0, 6, 6));
 
                 IconGraphics.DrawImage(StyleMarkerEightIcon, 0, 0);
+
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
 
                 StyleMarkerNineIcon = new Bitmap(6, 6);
 
@@ -2412,6 +2467,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 IconGraphics.DrawImage(StyleMarkerNineIcon, 0, 0);
 
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
+
                 StyleMarkerTenIcon = new Bitmap(6, 6);
 
                 IconGraphics = Graphics.FromImage(StyleMarkerTenIcon);
@@ -2422,6 +2481,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 IconGraphics.DrawImage(StyleMarkerTenIcon, 0, 0);
 
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
+
                 SelectionHighlightIcon = new Bitmap(6, 6);
 
                 IconGraphics = Graphics.FromImage(SelectionHighlightIcon);
@@ -2431,6 +2494,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 IconGraphics.FillRectangle(IconBrush, new RectangleF(0, 0, 6, 6));
 
                 IconGraphics.DrawImage(SelectionHighlightIcon, 0, 0);
+
+                IconGraphics.Dispose();
+
+                IconBrush.Dispose();
                 #endregion
 
                 IconGraphics = Graphics.FromImage(_removeAllMarkersIcon);
@@ -2475,6 +2542,18 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 #endregion
             }
             catch (Exception Ex) { throw Ex; }
+            finally
+            {
+                if (IconGraphics != null)
+                    IconGraphics.Dispose();
+
+                if (IconBrush != null)
+                    IconBrush.Dispose();
+
+                foreach (Bitmap Swatch in new Bitmap[] { StyleMarkerOneIcon, StyleMarkerTwoIcon, StyleMarkerThreeIcon, StyleMarkerFourIcon, StyleMarkerFiveIcon, StyleMarkerSixIcon, StyleMarkerSevenIcon, StyleMarkerEightIcon, StyleMarkerNineIcon, StyleMarkerTenIcon, SelectionHighlightIcon })
+                    if (Swatch != null)
+                        Swatch.Dispose();
+            }
         }
 
         /// <summary>

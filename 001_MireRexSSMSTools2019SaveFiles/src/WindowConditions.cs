@@ -196,9 +196,10 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 // The JSON is read into a separate instance, and only its list is taken over by
                 // this one.
                 inValue = JsonConvert.DeserializeObject<WindowConditions>(Value);
-                // The list object is taken as is, not copied, so this instance and inValue hold
-                // the same list and the same rules.
+                // The list object is taken as is, not copied, and then detached from inValue so
+                // disposing inValue leaves the rules now held here untouched.
                 this.Conditions = inValue.Conditions;
+                inValue.Conditions = null;
             }
             catch (Exception)
             {

@@ -96,9 +96,9 @@ namespace MireRex.SSMSTools2019.DataAccess
                         case SqlDbType.SmallInt:
                         case SqlDbType.SmallMoney:
                         case SqlDbType.TinyInt:
-                            // This is a boxed int, so the property it is assigned to must accept
-                            // an int.
-                            Value = 0;
+                            // Zero is converted like a non-null value, so it has the same type
+                            // the property receives for non-null values.
+                            Value = ConvertNetValue(0, DataType);
                             break;
                         case SqlDbType.DateTime:
                         case SqlDbType.SmallDateTime:
@@ -162,9 +162,11 @@ namespace MireRex.SSMSTools2019.DataAccess
                         case SqlDbType.Time:
                         case SqlDbType.DateTime2:
                         case SqlDbType.DateTimeOffset:
-                            // DateTimeOffset and time values also go through Convert.ToDateTime,
+                            // DateTimeOffset and time values are turned into DateTime as well,
                             // so the properties receive DateTime.
-                            Value = Convert.ToDateTime(Value);
+                            if (Value is DateTimeOffset) Value = ((DateTimeOffset)Value).DateTime;
+                            else if (Value is TimeSpan) Value = DateTime.MinValue.Add((TimeSpan)Value);
+                            else Value = Convert.ToDateTime(Value);
                             break;
                         case SqlDbType.Char:
                         case SqlDbType.NChar:
@@ -297,8 +299,8 @@ namespace MireRex.SSMSTools2019.DataAccess
                 tObj = (List<DbFieldAttribute>)fObj.GetValue(null);
                 for (int i = 0; i < tObj.Count; i++) {
                     // A field missing from the result makes GetOrdinal throw; that is swallowed
-                    // and the field keeps its earlier ordinal.
-                    try { tObj[i].OrdinalPosition = Reader.GetOrdinal(tObj[i].Name); } catch (Exception) { }
+                    // and the field's ordinal is set to -1 so Fill skips it.
+                    try { tObj[i].OrdinalPosition = Reader.GetOrdinal(tObj[i].Name); } catch (Exception) { tObj[i].OrdinalPosition = -1; }
                 }
             } catch (Exception ex) { throw ex; }
         }

@@ -17,8 +17,8 @@ namespace MireRex.SSMSTools2019.UI
         /// <summary>
         /// The height is saved only when the Tag is null, blank or zero, so hiding an already
         /// hidden row keeps the earlier height. A row that is already 0 high saves
-        /// DefaultShowingHeight instead. Only Height.Value is saved, so ShowRow restores it as
-        /// pixels.
+        /// DefaultShowingHeight instead. The whole GridLength is saved, so ShowRow restores its
+        /// sizing.
         /// </summary>
         public static void HideRow(ref Grid oGrid, int RowIndex, double DefaultShowingHeight = 20)
         {
@@ -28,19 +28,19 @@ namespace MireRex.SSMSTools2019.UI
                 sValue = oGrid.RowDefinitions[RowIndex].GetValue(FrameworkElement.TagProperty);
                 if (sValue == null)
                 {
-                    oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, oGrid.RowDefinitions[RowIndex].Height.Value);
+                    oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, oGrid.RowDefinitions[RowIndex].Height);
                 }
                 else
                 {
                     if (sValue.ToString().Trim().Length == 0)
                     {
-                        oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, oGrid.RowDefinitions[RowIndex].Height.Value);
+                        oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, oGrid.RowDefinitions[RowIndex].Height);
                     }
                     else
                     {
-                        if (Convert.ToDouble(sValue) == 0)
+                        if (TagHeight(sValue) == 0)
                         {
-                            oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, oGrid.RowDefinitions[RowIndex].Height.Value);
+                            oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, oGrid.RowDefinitions[RowIndex].Height);
                         }
                     }
                 }
@@ -60,18 +60,19 @@ namespace MireRex.SSMSTools2019.UI
                     }
                     else
                     {
-                        if (Convert.ToDouble(sValue) == 0)
+                        if (TagHeight(sValue) == 0)
                         {
                             oGrid.RowDefinitions[RowIndex].SetValue(FrameworkElement.TagProperty, DefaultShowingHeight);
                         }
                     }
                 }
             }
+            bool bWasHidden = oGrid.RowDefinitions[RowIndex].Height.Value == 0;
             oGrid.RowDefinitions[RowIndex].Height = new GridLength(0);
             foreach (FrameworkElement oElement in oGrid.Children.Cast<FrameworkElement>().ToList().FindAll(item => Grid.GetRow(item) == RowIndex))
             {
                 // An element's Tag becomes { original Tag, Visibility }, and an existing object[]
-                // is taken to be that pair. A second HideRow saves Collapsed.
+                // is taken to be that pair. A second HideRow keeps the saved visibility.
                 if (oElement.Tag == null)
                 {
                     oElement.Tag = new object[] { null, oElement.Visibility };
@@ -84,11 +85,19 @@ namespace MireRex.SSMSTools2019.UI
                     }
                     else
                     {
-                        ((object[])oElement.Tag)[1] = oElement.Visibility;
+                        if (!bWasHidden)
+                        {
+                            ((object[])oElement.Tag)[1] = oElement.Visibility;
+                        }
                     }
                 }
                 oElement.Visibility = Visibility.Collapsed;
             }
+        }
+
+        private static double TagHeight(object oValue)
+        {
+            return oValue is GridLength ? ((GridLength)oValue).Value : Convert.ToDouble(oValue);
         }
 
         /// <summary>
@@ -96,9 +105,10 @@ namespace MireRex.SSMSTools2019.UI
         /// </summary>
         public static void ShowRow(ref Grid oGrid, int RowIndex, bool ForceVisibility = false)
         {
-            double OrgHeigh = Convert.ToDouble(oGrid.RowDefinitions[RowIndex].GetValue(FrameworkElement.TagProperty));
+            object oTag = oGrid.RowDefinitions[RowIndex].GetValue(FrameworkElement.TagProperty);
+            GridLength OrgHeigh = oTag is GridLength ? (GridLength)oTag : new GridLength(Convert.ToDouble(oTag));
 
-            oGrid.RowDefinitions[RowIndex].Height = new GridLength(OrgHeigh);
+            oGrid.RowDefinitions[RowIndex].Height = OrgHeigh;
 
             foreach (FrameworkElement oElement in oGrid.Children.Cast<FrameworkElement>().ToList().FindAll(item => Grid.GetRow(item) == RowIndex))
             {

@@ -633,7 +633,7 @@ namespace MireRex.WPF.Controls
                     // values already at the floor and does not change them again.
                     if (Width < 30)
                         Width = 30;
-                    if (Height < 8)
+                    if (double.IsNaN(Height) || Height < 8)
                         Height = 8;
 
                     cnvMain.Width = Width;

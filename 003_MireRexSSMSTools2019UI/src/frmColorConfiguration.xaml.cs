@@ -236,6 +236,10 @@ namespace MireRex.SSMSTools2019.UI
                 // The row comes from the grid selection, not from the clicked button's data
                 // context, so the Edit button acts on whichever row is selected.
                 wc = (WindowCondition)this.dgConditions.SelectedItem;
+                if (wc == null)
+                {
+                    return;
+                }
                 if (!string.IsNullOrEmpty(wc.User))
                 {
                     chkUser.IsChecked = true;
@@ -309,6 +313,10 @@ namespace MireRex.SSMSTools2019.UI
             try
             {
                 wc = (WindowCondition)this.dgConditions.SelectedItem;
+                if (wc == null)
+                {
+                    return;
+                }
                 _conditions.Conditions.RemoveAt(
                     _conditions.Conditions.FindIndex(item => item.ID == wc.ID));
                 this.dgConditions.Items.Refresh();

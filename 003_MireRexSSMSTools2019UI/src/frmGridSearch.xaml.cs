@@ -605,8 +605,8 @@ namespace MireRex.SSMSTools2019.UI
                     this.btnHighlight.IsEnabled = true;
                     this.btnCount.IsEnabled = true;
                     // Previous is re-enabled only once it has been shown and the last match lies
-                    // past the first column.
-                    if (this.btnFindPrevious.IsVisible && _currentColumnSearchPosition > 0 && _currentRowSearchPosition > -1)
+                    // past the first cell of the grid.
+                    if (this.btnFindPrevious.IsVisible && (_currentColumnSearchPosition > 0 || _currentRowSearchPosition > 0))
                     {
                         this.btnFindPrevious.IsEnabled = true;
                     }

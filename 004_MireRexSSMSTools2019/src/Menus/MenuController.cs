@@ -121,7 +121,7 @@ namespace MireRex.SSMSTools2019.Menus
                                 if (strCleanProgrammabilityName.Trim().Length > 0)
                                 {
                                     // The match ignores surrounding spaces and letter case. Any
-                                    // other type code matches no case and produces no call text.
+                                    // other type code is reported as an error.
                                     switch (strCleanProgrammabilityName.Trim().ToLower())
                                     {
                                         case "fn":
@@ -133,6 +133,8 @@ namespace MireRex.SSMSTools2019.Menus
                                         case "p":
                                             strProgrammabilityCall = GetProcedureCall(strSchemaName, strProgrammabilityName, ref Data);
                                             break;
+                                        default:
+                                            throw new Exception("The selected object type is not supported.");
                                     }
                                 }
                                 else

@@ -134,9 +134,9 @@ namespace MireRex.SSMSTools2019.Menus.ObjectExplorer
                 //First Loop through the the controller (irst level) if we have nodes available
                 i = 0;
                 breakloop = false;
-                // The check runs only when there are more controllers than root nodes, so at least
-                // one controller has lost its node.
-                if (_menuControler.Count > _objectExplorerTreeView.Nodes.Count)
+                // The check runs whenever there are controllers, since a controller can lose its
+                // node even while other root nodes have no controller.
+                if (_menuControler.Count > 0)
                 {
                     while (i < _menuControler.Count && !breakloop)
                     {

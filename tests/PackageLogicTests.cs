@@ -92,8 +92,12 @@ namespace MireRex.SSMSTools2019.Tests {
             info.UserName = "ana";
             info.Password = "pw";
             // Otherwise the window's own database does.
-            Assert.Equal("Server=SRV01;Database=master;User Id=ana;Password=pw;Connection Timeout=2147483647;",
+            Assert.Equal("Server=SRV01;Database=master;User Id=ana;Password=\"pw\";Connection Timeout=2147483647;",
                 DataServerFunctions.GetConnectionString(ServiceCache.ScriptFactory, "Sales", false));
+            // A password with a semicolon or an equals sign stays whole.
+            info.Password = "p;w=\"1";
+            Assert.Equal("p;w=\"1", new System.Data.SqlClient.SqlConnectionStringBuilder(
+                DataServerFunctions.GetConnectionString(ServiceCache.ScriptFactory, "Sales", false)).Password);
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace MireRex.SSMSTools2019.Support {
                         connectionString.AppendFormat("Server={0};Database={1};Trusted_Connection=True;Connection Timeout={2};", m_ci.ServerName, database, int.MaxValue);
                         break;
                     case 1:
-                        connectionString.AppendFormat("Server={0};Database={1};User Id={2};Password={3};Connection Timeout={4};", m_ci.ServerName, database, m_ci.UserName, m_ci.Password, int.MaxValue);
+                        connectionString.AppendFormat("Server={0};Database={1};User Id={2};Password={3};Connection Timeout={4};", m_ci.ServerName, database, m_ci.UserName, QuoteConnectionValue(m_ci.Password), int.MaxValue);
                         break;
                 }
 
@@ -92,7 +92,7 @@ namespace MireRex.SSMSTools2019.Support {
                 if (ConnecitonInfo.UseIntegratedSecurity) {
                     connectionString.AppendFormat("Server={0};Database={1};Trusted_Connection=True;Connection Timeout={2};", ConnecitonInfo.ServerName, database, int.MaxValue);
                 } else {
-                    connectionString.AppendFormat("Server={0};Database={1};User Id={2};Password={3};Connection Timeout={4};", ConnecitonInfo.ServerName, database, ConnecitonInfo.UserName, ConnecitonInfo.Password, int.MaxValue);
+                    connectionString.AppendFormat("Server={0};Database={1};User Id={2};Password={3};Connection Timeout={4};", ConnecitonInfo.ServerName, database, ConnecitonInfo.UserName, QuoteConnectionValue(ConnecitonInfo.Password), int.MaxValue);
                 }
 
             } catch (Exception ex) {
@@ -100,6 +100,10 @@ namespace MireRex.SSMSTools2019.Support {
             }
 
             return connectionString.ToString();
+        }
+
+        private static string QuoteConnectionValue(string value) {
+            return "\"" + (value ?? "").Replace("\"", "\"\"") + "\"";
         }
 
         internal static string GetDatabaseNameFromCaption(string Caption) {

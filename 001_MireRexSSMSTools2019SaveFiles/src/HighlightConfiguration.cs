@@ -1206,7 +1206,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
         {
             string FilePath = null;
 
-            Boolean RequiresUpdateCheck = false;
+            Boolean IsFileExisting = false;
 
             try
             {
@@ -1218,7 +1218,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 // Records whether the file was there before the write. The watcher is only started
                 // here when it was not, because the constructor already started one when the file
                 // existed.
-                RequiresUpdateCheck = File.Exists(FilePath);
+                IsFileExisting = File.Exists(FilePath);
 
                 // Must be cleared before the write, so that the change notification caused by this
                 // write is swallowed rather than reported.
@@ -1226,7 +1226,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
 
                 File.WriteAllText(FilePath, ToJson());
 
-                if (!RequiresUpdateCheck)
+                if (!IsFileExisting)
                     CheckForUpdates();
             }
             catch (Exception Ex) { throw Ex; }
@@ -1235,7 +1235,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 if (!string.IsNullOrEmpty(FilePath))
                     GC.ReRegisterForFinalize(FilePath);
 
-                GC.ReRegisterForFinalize(RequiresUpdateCheck);
+                GC.ReRegisterForFinalize(IsFileExisting);
             }
         }
 
@@ -1927,7 +1927,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 {
                     switch (CurrentPosition)
                     {
-                        case 1:
+                        case STYLE_MARKER_ONE_POSITION:
                             // Only the byte contents are swapped. The array objects stay with
                             // their slots, so references held elsewhere now show the other colour.
                             ChangeBytesColorsPosition(ref _styleMarkerOne, ref _selectionHighlight);
@@ -1939,7 +1939,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 2:
+                        case STYLE_MARKER_TWO_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerTwo, ref _styleMarkerOne);
 
                             RecreateStyleMarkerOneIcon();
@@ -1949,7 +1949,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 3:
+                        case STYLE_MARKER_THREE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerThree, ref _styleMarkerTwo);
 
                             RecreateStyleMarkerTwoIcon();
@@ -1959,7 +1959,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 4:
+                        case STYLE_MARKER_FOUR_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerFour, ref _styleMarkerThree);
 
                             RecreateStyleMarkerThreeIcon();
@@ -1969,7 +1969,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 5:
+                        case STYLE_MARKER_FIVE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerFive, ref _styleMarkerFour);
 
                             RecreateStyleMarkerFourIcon();
@@ -1979,7 +1979,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 6:
+                        case STYLE_MARKER_SIX_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerSix, ref _styleMarkerFive);
 
                             RecreateStyleMarkerFiveIcon();
@@ -1989,7 +1989,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 7:
+                        case STYLE_MARKER_SEVEN_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerSeven, ref _styleMarkerSix);
 
                             RecreateStyleMarkerSixIcon();
@@ -1999,7 +1999,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 8:
+                        case STYLE_MARKER_EIGHT_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerEight, ref _styleMarkerSeven);
 
                             RecreateStyleMarkerSevenIcon();
@@ -2009,7 +2009,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 9:
+                        case STYLE_MARKER_NINE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerNine, ref _styleMarkerEight);
 
                             RecreateStyleMarkerEightIcon();
@@ -2019,7 +2019,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 10:
+                        case STYLE_MARKER_TEN_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerTen, ref _styleMarkerNine);
 
                             RecreateStyleMarkerNineIcon();
@@ -2059,7 +2059,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                 {
                     switch (CurrentPosition)
                     {
-                        case 0:
+                        case SELECT_HIGHLIGHT_POSITION:
                             ChangeBytesColorsPosition(ref _selectionHighlight, ref _styleMarkerOne);
 
                             RecreateSelectionHighlightColorIcon(true);
@@ -2069,7 +2069,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 1:
+                        case STYLE_MARKER_ONE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerOne, ref _styleMarkerTwo);
 
                             RecreateStyleMarkerOneIcon(true);
@@ -2079,7 +2079,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 2:
+                        case STYLE_MARKER_TWO_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerTwo, ref _styleMarkerThree);
 
                             RecreateStyleMarkerTwoIcon(true);
@@ -2089,7 +2089,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 3:
+                        case STYLE_MARKER_THREE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerThree, ref _styleMarkerFour);
 
                             RecreateStyleMarkerThreeIcon(true);
@@ -2099,7 +2099,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 4:
+                        case STYLE_MARKER_FOUR_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerFour, ref _styleMarkerFive);
 
                             RecreateStyleMarkerFourIcon(true);
@@ -2109,7 +2109,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 5:
+                        case STYLE_MARKER_FIVE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerFive, ref _styleMarkerSix);
 
                             RecreateStyleMarkerFiveIcon(true);
@@ -2119,7 +2119,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 6:
+                        case STYLE_MARKER_SIX_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerSix, ref _styleMarkerSeven);
 
                             RecreateStyleMarkerSixIcon(true);
@@ -2129,7 +2129,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 7:
+                        case STYLE_MARKER_SEVEN_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerSeven, ref _styleMarkerEight);
 
                             RecreateStyleMarkerSevenIcon(true);
@@ -2139,7 +2139,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 8:
+                        case STYLE_MARKER_EIGHT_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerEight, ref _styleMarkerNine);
 
                             RecreateStyleMarkerEightIcon(true);
@@ -2149,7 +2149,7 @@ namespace MireRex.SSMSTools2019.SaveFiles
                             MoveDone = true;
                             break;
 
-                        case 9:
+                        case STYLE_MARKER_NINE_POSITION:
                             ChangeBytesColorsPosition(ref _styleMarkerNine, ref _styleMarkerTen);
 
                             RecreateStyleMarkerNineIcon(true);

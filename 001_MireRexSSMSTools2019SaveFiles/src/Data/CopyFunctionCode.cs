@@ -182,12 +182,11 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
         }
 
         /// <summary>
-        /// Overwrites the table's file. The local name hides System.IO.File, so the write call
-        /// needs the full name.
+        /// Overwrites the table's file.
         /// </summary>
         public static void Save(List<CopyFunctionCode> List, string DestinationPath, string TableSchema, string TableName)
         {
-            string File = null;
+            string FilePath = null;
 
             try
             {
@@ -196,16 +195,16 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 
                 if (false == Directory.Exists(DestinationPath)) { Directory.CreateDirectory(DestinationPath); }
 
-                File = Path.Combine(DestinationPath, string.Format(_defaultFileName, TableSchema, TableName));
+                FilePath = Path.Combine(DestinationPath, string.Format(_defaultFileName, TableSchema, TableName));
 
-                System.IO.File.WriteAllText(File, ToJson(List));
+                System.IO.File.WriteAllText(FilePath, ToJson(List));
             }
             catch (Exception ex)
             { throw ex; }
             finally
             {
-                if (false == string.IsNullOrEmpty(File))
-                { GC.ReRegisterForFinalize(File); }
+                if (false == string.IsNullOrEmpty(FilePath))
+                { GC.ReRegisterForFinalize(FilePath); }
             }
         }
 

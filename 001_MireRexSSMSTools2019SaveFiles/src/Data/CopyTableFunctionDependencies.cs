@@ -328,7 +328,7 @@ SELECT @bIsFunctionExisting AS [bIsFunctionExisting];";
         /// </summary>
         public static void Save(List<CopyTableFunctionDependencies> List, string DestinationPath, string TableSchema, string TableName)
         {
-            string Json = null;
+            string FilePath = null;
 
             try
             {
@@ -336,16 +336,16 @@ SELECT @bIsFunctionExisting AS [bIsFunctionExisting];";
 
                 if (false == Directory.Exists(DestinationPath)) { Directory.CreateDirectory(DestinationPath); }
 
-                Json = Path.Combine(DestinationPath, string.Format(_defaultFileName, TableSchema, TableName));
+                FilePath = Path.Combine(DestinationPath, string.Format(_defaultFileName, TableSchema, TableName));
 
-                File.WriteAllText(Json, ToJson(List));
+                File.WriteAllText(FilePath, ToJson(List));
             }
             catch (Exception ex)
             { throw ex; }
             finally
             {
-                if (false == string.IsNullOrEmpty(Json))
-                { GC.ReRegisterForFinalize(Json); }
+                if (false == string.IsNullOrEmpty(FilePath))
+                { GC.ReRegisterForFinalize(FilePath); }
             }
         }
 

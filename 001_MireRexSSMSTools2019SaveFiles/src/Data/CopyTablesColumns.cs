@@ -524,8 +524,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 
         /// <summary>
         /// When IsTableExisting is true, this writes a temporary #MM_ table instead of the real
-        /// one. The local _isComputed then means "building the temporary table", not a column
-        /// property. In that mode computed columns are left out, user-defined types are replaced by
+        /// one. In that mode computed columns are left out, user-defined types are replaced by
         /// their base type, and non-Microsoft assembly types become VARBINARY(MAX). DataTypes must
         /// be given whenever a user-defined column can occur in that mode.
         /// </summary>
@@ -533,7 +532,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
             bool IsTableExisting,
             List<DataType> DataTypes = null)
         {
-            bool _first = true, _isComputed = false;
+            bool _first = true, _isTemporaryTable = false;
             StringBuilder sbRetVal = null;
 
             try
@@ -551,7 +550,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                                 string.Format("[{0}]", EscapeIdentifier("#MM_" + _columnItem.TableSchema + _columnItem.TableName)),
                                 "\r\n");
 
-                            _isComputed = true;
+                            _isTemporaryTable = true;
                         }
                         else
                         {
@@ -565,7 +564,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                     // with their AS expression. The temporary table receives only stored columns,
                     // which matches the column list of the insert script.
                     if (!_columnItem.IsComputed
-                        || (!_isComputed && _columnItem.IsComputed))
+                        || (!_isTemporaryTable && _columnItem.IsComputed))
                     {
                         // _first rather than buffer length decides the comma, because the buffer
                         // already holds the CREATE TABLE header before the first column.
@@ -579,7 +578,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
 
                         if (!_columnItem.IsComputed)
                         {
-                            if (_isComputed
+                            if (_isTemporaryTable
                                 && _columnItem.IsColumnDataTypeUserDefined)
                             {
                                 List<DataType> _dtFilterResult =
@@ -604,7 +603,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                                     }
                                 }
                             }
-                            else if (_isComputed
+                            else if (_isTemporaryTable
                                      && _columnItem.IsColumnDataTypeAssemblyTypeNonMicrosoft)
                             {
                                 sbRetVal.AppendFormat("[{0}].[{1}]({2})", "sys", "VARBINARY",
@@ -643,7 +642,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                                 sbRetVal.Append(" IDENTITY(1, 1)");
                             }
 
-                            if (!_isComputed)
+                            if (!_isTemporaryTable)
                             {
                                 sbRetVal.Append(_columnItem.ColumnCollationScript);
                             }
@@ -694,7 +693,7 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                     sbRetVal = new StringBuilder();
                 }
 
-                GC.ReRegisterForFinalize(_isComputed);
+                GC.ReRegisterForFinalize(_isTemporaryTable);
             }
 
             return sbRetVal.ToString();

@@ -187,7 +187,7 @@ namespace MireRex.SSMSTools2019.UI
         {
             get
             {
-                List<CopyCheckConstraints> OutIndex = null;
+                List<CopyCheckConstraints> OutValue = null;
 
                 try
                 {
@@ -197,16 +197,16 @@ namespace MireRex.SSMSTools2019.UI
                         {
                             // Both bounds are inclusive. For example, bounds 3 and 5 give
                             // GetRange(3, 3), which is items 3, 4 and 5.
-                            OutIndex = _checkConstraintsList.GetRange(_checkConstraintsInitialIndex, _checkConstraintsFinalIndex - _checkConstraintsInitialIndex + 1);
+                            OutValue = _checkConstraintsList.GetRange(_checkConstraintsInitialIndex, _checkConstraintsFinalIndex - _checkConstraintsInitialIndex + 1);
                         }
                         else
                         {
-                            OutIndex = new List<CopyCheckConstraints>();
+                            OutValue = new List<CopyCheckConstraints>();
                         }
                     }
                     else
                     {
-                        OutIndex = new List<CopyCheckConstraints>();
+                        OutValue = new List<CopyCheckConstraints>();
                     }
                 }
                 catch (Exception ex)
@@ -214,7 +214,7 @@ namespace MireRex.SSMSTools2019.UI
                     throw ex;
                 }
 
-                return OutIndex;
+                return OutValue;
             }
             set
             {
@@ -238,7 +238,7 @@ namespace MireRex.SSMSTools2019.UI
         {
             get
             {
-                List<CopyIndexes> OutIndex = null;
+                List<CopyIndexes> OutValue = null;
 
                 try
                 {
@@ -246,16 +246,16 @@ namespace MireRex.SSMSTools2019.UI
                     {
                         if(_indexInitialIndex > -1 && _indexFinalIndex > -1)
                         {
-                            OutIndex = _indexesList.GetRange(_indexInitialIndex, _indexFinalIndex - _indexInitialIndex + 1);
+                            OutValue = _indexesList.GetRange(_indexInitialIndex, _indexFinalIndex - _indexInitialIndex + 1);
                         }
                         else
                         {
-                            OutIndex = new List<CopyIndexes>();
+                            OutValue = new List<CopyIndexes>();
                         }
                     }
                     else
                     {
-                        OutIndex = new List<CopyIndexes>();
+                        OutValue = new List<CopyIndexes>();
                     }
                 }
                 catch (Exception ex)
@@ -263,7 +263,7 @@ namespace MireRex.SSMSTools2019.UI
                     throw ex;
                 }
                 
-                return OutIndex;
+                return OutValue;
             }
             set
             {
@@ -285,7 +285,7 @@ namespace MireRex.SSMSTools2019.UI
         {
             get
             {
-                List<CopyForeignKeys> OutIndex = null;
+                List<CopyForeignKeys> OutValue = null;
 
                 try
                 {
@@ -293,16 +293,16 @@ namespace MireRex.SSMSTools2019.UI
                     {
                         if(_foreignKeysInitialIndex > -1 && _foreignKeysFinalIndex > -1)
                         {
-                            OutIndex = _foreignKeysList.GetRange(_foreignKeysInitialIndex, _foreignKeysFinalIndex - _foreignKeysInitialIndex + 1);
+                            OutValue = _foreignKeysList.GetRange(_foreignKeysInitialIndex, _foreignKeysFinalIndex - _foreignKeysInitialIndex + 1);
                         }
                         else
                         {
-                            OutIndex = new List<CopyForeignKeys>();
+                            OutValue = new List<CopyForeignKeys>();
                         }
                     }
                     else
                     {
-                        OutIndex = new List<CopyForeignKeys>();
+                        OutValue = new List<CopyForeignKeys>();
                     }
                 }
                 catch (Exception ex)
@@ -310,7 +310,7 @@ namespace MireRex.SSMSTools2019.UI
                     throw ex;
                 }
                 
-                return OutIndex;
+                return OutValue;
             }
             set
             {
@@ -2699,7 +2699,7 @@ namespace MireRex.SSMSTools2019.UI
         {
             int TableColumn_Minimum = -1;
             int TableColumn_Maximum = -1;
-            int FunctionLocation = 0;
+            int ColumnLocation = 0;
             int[] OrdinalArray = null;
             CopyTableValues copyTableValuesOf = null;
             SqlConnection copyConnection = null;
@@ -2718,7 +2718,7 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     TableColumn_Minimum = -1;
                     TableColumn_Maximum = -1;
-                    FunctionLocation = 0;
+                    ColumnLocation = 0;
                     OrdinalArray = null;
 
                     TableDataOfValue = $@"Table Data of [{copyTables.TableSchema}].[{copyTables.TableName}]:";
@@ -2763,8 +2763,8 @@ namespace MireRex.SSMSTools2019.UI
                             {
                                 try
                                 {
-                                    OrdinalArray[FunctionLocation] = copyReader.GetOrdinal(item.ColumnName);
-                                    FunctionLocation += 1;
+                                    OrdinalArray[ColumnLocation] = copyReader.GetOrdinal(item.ColumnName);
+                                    ColumnLocation += 1;
                                 }
                                 catch (Exception)
                                 {
@@ -2774,7 +2774,7 @@ namespace MireRex.SSMSTools2019.UI
                             while (copyReader.Read())
                             {
                                 copyTableValuesOf.AddNewRow();
-                                FunctionLocation = 0;
+                                ColumnLocation = 0;
                                 foreach (CopyTablesColumns copyTablesColumns in _tablesColumnsList.GetRange(TableColumn_Minimum, TableColumn_Maximum - TableColumn_Minimum + 1))
                                 {
                                     // Computed columns are not stored, but the counter still
@@ -2784,9 +2784,9 @@ namespace MireRex.SSMSTools2019.UI
                                         // OrdinalPosition and CopyDataType come from the column
                                         // metadata. CopyDataType is filled by SetDataTypeID, which
                                         // must already have run.
-                                        copyTableValuesOf.SetValue(copyTablesColumns.OrdinalPosition, copyTablesColumns.CopyDataType, copyReader.GetValue(OrdinalArray[FunctionLocation]));
+                                        copyTableValuesOf.SetValue(copyTablesColumns.OrdinalPosition, copyTablesColumns.CopyDataType, copyReader.GetValue(OrdinalArray[ColumnLocation]));
                                     }
-                                    FunctionLocation += 1;
+                                    ColumnLocation += 1;
                                 }
                                 CreatingTableDataValue += 1;
                             }
@@ -2828,7 +2828,7 @@ namespace MireRex.SSMSTools2019.UI
                 }
                 GC.ReRegisterForFinalize(TableColumn_Minimum);
                 GC.ReRegisterForFinalize(TableColumn_Maximum);
-                GC.ReRegisterForFinalize(FunctionLocation);
+                GC.ReRegisterForFinalize(ColumnLocation);
                 if (OrdinalArray != null) { GC.ReRegisterForFinalize(OrdinalArray); }
             }
         }

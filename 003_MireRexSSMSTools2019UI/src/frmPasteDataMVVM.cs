@@ -1704,29 +1704,29 @@ namespace MireRex.SSMSTools2019.UI
         /// <param name="TableID">The table ID.</param>
         internal void GetReferenciedCheckConstraints(long TableSchemaID, long TableID)
         {
-            int tInt = -1;
+            int tableIndex = -1;
             try
             {
                 if (_checkConstraintsList==null)
                 {
                     _checkConstraintsList=new List<MireRex.SSMSTools2019.SaveFiles.Data.CopyCheckConstraints>();
                 }
-                tInt = _tablesList.FindIndex(
+                tableIndex = _tablesList.FindIndex(
                     item => item.TableSchemaID == TableSchemaID && item.TableID == TableID);
-                if (tInt > -1)
+                if (tableIndex > -1)
                 {
                     if (!_checkConstraintsList.Exists(item =>item.SchemaID==TableSchemaID && item.TableID==TableID))
                     {
                         _checkConstraintsInitialIndex = _checkConstraintsList.Count;
                         _checkConstraintsList.AddRange(MireRex.SSMSTools2019.SaveFiles.Data.CopyCheckConstraints.Load(_temporaryFilesPath,
-                            _tablesList[tInt].TableSchema, _tablesList[tInt].TableName));
-                        foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyCheckConstraints fk in
+                            _tablesList[tableIndex].TableSchema, _tablesList[tableIndex].TableName));
+                        foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyCheckConstraints cc in
                             _checkConstraintsList.FindAll(
-                                fkItem =>
-                                    fkItem.SchemaID == TableSchemaID && fkItem.TableID == TableID))
+                                ccItem =>
+                                    ccItem.SchemaID == TableSchemaID && ccItem.TableID == TableID))
                         {
-                            fk.TableSchema = _tablesList[tInt].TableSchema;
-                            fk.TableName = _tablesList[tInt].TableName;
+                            cc.TableSchema = _tablesList[tableIndex].TableSchema;
+                            cc.TableName = _tablesList[tableIndex].TableName;
                         }
                         if (_checkConstraintsList.Count == _checkConstraintsInitialIndex)
                         {
@@ -1760,7 +1760,7 @@ namespace MireRex.SSMSTools2019.UI
             }
             finally
             {
-                GC.ReRegisterForFinalize(tInt);
+                GC.ReRegisterForFinalize(tableIndex);
             }
         }
 
@@ -1771,29 +1771,29 @@ namespace MireRex.SSMSTools2019.UI
         /// <param name="TableID">The table ID.</param>
         internal void GetReferenciedForeignKeys(long TableSchemaID, long TableID)
         {
-            int tInt = -1;
+            int tableIndex = -1;
             try
             {
                 if (_foreignKeysList == null)
                 {
                     _foreignKeysList = new List<MireRex.SSMSTools2019.SaveFiles.Data.CopyForeignKeys>();
                 }
-                tInt = _tablesList.FindIndex(
+                tableIndex = _tablesList.FindIndex(
                     item => item.TableSchemaID == TableSchemaID && item.TableID == TableID);
-                if (tInt > -1)
+                if (tableIndex > -1)
                 {
                     _foreignKeysInitialIndex = _foreignKeysList.Count;
                     if (!_foreignKeysList.Exists(item => item.SchemaID == TableSchemaID && item.TableID == TableID))
                     {
                         _foreignKeysList.AddRange(MireRex.SSMSTools2019.SaveFiles.Data.CopyForeignKeys.Load(_temporaryFilesPath,
-                            _tablesList[tInt].TableSchema, _tablesList[tInt].TableName));
+                            _tablesList[tableIndex].TableSchema, _tablesList[tableIndex].TableName));
                         foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyForeignKeys fk in
                             _foreignKeysList.FindAll(
                                 fkItem =>
                                     fkItem.SchemaID == TableSchemaID && fkItem.TableID == TableID))
                         {
-                            fk.TableSchema = _tablesList[tInt].TableSchema;
-                            fk.TableName = _tablesList[tInt].TableName;
+                            fk.TableSchema = _tablesList[tableIndex].TableSchema;
+                            fk.TableName = _tablesList[tableIndex].TableName;
                         }
                         if (_foreignKeysList.Count == _foreignKeysInitialIndex)
                         {
@@ -1827,7 +1827,7 @@ namespace MireRex.SSMSTools2019.UI
             }
             finally
             {
-                GC.ReRegisterForFinalize(tInt);
+                GC.ReRegisterForFinalize(tableIndex);
             }
         }
 
@@ -1838,28 +1838,28 @@ namespace MireRex.SSMSTools2019.UI
         /// <param name="TableID">The table ID.</param>
         internal void GetReferenciedIndex(long TableSchemaID, long TableID)
         {
-            int tInt = -1;
+            int tableIndex = -1;
             try
             {
                 if (_indexesList == null)
                 {
                     _indexesList = new List<MireRex.SSMSTools2019.SaveFiles.Data.CopyIndexes>();
                 }
-                tInt = _tablesList.FindIndex(
+                tableIndex = _tablesList.FindIndex(
                     item => item.TableSchemaID == TableSchemaID && item.TableID == TableID);
-                if (tInt > -1)
+                if (tableIndex > -1)
                 {
                     if (!_indexesList.Exists(item => item.SchemaID == TableSchemaID && item.TableID == TableID))
                     {
                         _indexInitialIndex = _indexesList.Count;
                         _indexesList.AddRange(MireRex.SSMSTools2019.SaveFiles.Data.CopyIndexes.Load(_temporaryFilesPath,
-                            _tablesList[tInt].TableSchema, _tablesList[tInt].TableName));
+                            _tablesList[tableIndex].TableSchema, _tablesList[tableIndex].TableName));
                         foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyIndexes ci in
                             _indexesList.FindAll(
                                 ciItem => ciItem.SchemaID == TableSchemaID && ciItem.TableID == TableID))
                         {
-                            ci.TableSchema = _tablesList[tInt].TableSchema;
-                            ci.TableName = _tablesList[tInt].TableName;
+                            ci.TableSchema = _tablesList[tableIndex].TableSchema;
+                            ci.TableName = _tablesList[tableIndex].TableName;
                         }
                         if (_indexesList.Count == _indexInitialIndex)
                         {
@@ -1891,7 +1891,7 @@ namespace MireRex.SSMSTools2019.UI
             }
             finally
             {
-                GC.ReRegisterForFinalize(tInt);
+                GC.ReRegisterForFinalize(tableIndex);
             }
         }
 
@@ -2470,7 +2470,7 @@ namespace MireRex.SSMSTools2019.UI
             StringBuilder fkColumnsBracket = null;
             StringBuilder rfkColumnsBracket = null;
             StringBuilder command = null;
-            long uniqueId = 0;
+            long columnCount = 0;
             SqlCommand sqlCommand = null;
             try
             {
@@ -2495,7 +2495,7 @@ namespace MireRex.SSMSTools2019.UI
                                 item => item.TableSchema == TableSchema && item.TableName == TableName && item.IsSelected)
                             )
                         {
-                            uniqueId = 0;
+                            columnCount = 0;
 
                             fkColumns.Clear();
                             rfkColumns.Clear();
@@ -2536,7 +2536,7 @@ namespace MireRex.SSMSTools2019.UI
 
                                 #endregion
 
-                                uniqueId += 1;
+                                columnCount += 1;
                             }
                             #region Remove Empty
 
@@ -2558,7 +2558,7 @@ namespace MireRex.SSMSTools2019.UI
                             command.AppendFormat(_createForeignKeyScript, cfk.TableSchema, cfk.TableName,
                                 cfk.ReferentiedTableSchema, cfk.ReferentiedTableName, cfk.ForeignKeyName,
                                 fkColumns.ToString(), rfkColumns.ToString(), fkColumnsBracket.ToString(),
-                                rfkColumnsBracket.ToString(), uniqueId, cfk.NoCheckScript, cfk.DeleteCascadeScript,
+                                rfkColumnsBracket.ToString(), columnCount, cfk.NoCheckScript, cfk.DeleteCascadeScript,
                                 cfk.UpdateCascadeScript);
 
                             sqlCommand = new SqlCommand(command.ToString(), Connection);
@@ -2599,7 +2599,7 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     GC.ReRegisterForFinalize(command);
                 }
-                GC.ReRegisterForFinalize(uniqueId);
+                GC.ReRegisterForFinalize(columnCount);
                 if (sqlCommand != null)
                 {
                     sqlCommand.Dispose();
@@ -2622,7 +2622,7 @@ namespace MireRex.SSMSTools2019.UI
             StringBuilder includedColumns = null;
             StringBuilder nonIncludedColumns = null;
             StringBuilder command = null;
-            long uniqueId = 0;
+            long columnCount = 0;
             SqlCommand sqlCommand = null;
             string whereClausure = null;
 
@@ -2638,7 +2638,7 @@ namespace MireRex.SSMSTools2019.UI
                         includedColumns = new StringBuilder();
                         nonIncludedColumns = new StringBuilder();
                         command = new StringBuilder();
-                        uniqueId = 0;
+                        columnCount = 0;
                         CreatingIndexesMaximum =
                             _indexesList.FindAll(
                                 item => item.TableSchema == TableSchema && item.TableName == TableName && item.IsSelected).
@@ -2648,7 +2648,7 @@ namespace MireRex.SSMSTools2019.UI
                                 item => item.TableSchema == TableSchema && item.TableName == TableName && item.IsSelected)
                             )
                         {
-                            uniqueId = 0;
+                            columnCount = 0;
                             if (ci.IsFilterExisting)
                             {
                                 whereClausure = ci.FilterDefinitionScript;
@@ -2695,7 +2695,7 @@ namespace MireRex.SSMSTools2019.UI
 
                                 #endregion
 
-                                uniqueId += 1;
+                                columnCount += 1;
                             }
                             #region Remove Empty
 
@@ -2711,7 +2711,7 @@ namespace MireRex.SSMSTools2019.UI
                             command.Clear();
                             command.AppendFormat(_createIndexScript, ci.TableSchema, ci.TableName,
                                 ci.IsUnique ? 1 : 0,
-                                ci.IndexName, indexColumns.ToString(), nonIncludedColumns.ToString(), uniqueId,
+                                ci.IndexName, indexColumns.ToString(), nonIncludedColumns.ToString(), columnCount,
                                 includedColumns.ToString().Trim().Length > 0
                                     ? string.Format(" INCLUDE({0})", includedColumns.ToString())
                                     : "",
@@ -2747,7 +2747,7 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     GC.ReRegisterForFinalize(command);
                 }
-                GC.ReRegisterForFinalize(uniqueId);
+                GC.ReRegisterForFinalize(columnCount);
                 if (sqlCommand != null)
                 {
                     sqlCommand.Dispose();
@@ -3676,7 +3676,7 @@ namespace MireRex.SSMSTools2019.UI
             SqlConnection connection = null;
             SqlCommand command = null;
             SqlDataReader reader = null;
-            int identityPosition = -1;
+            int columnOrdinal = -1;
 
             try
             {
@@ -3728,10 +3728,10 @@ namespace MireRex.SSMSTools2019.UI
                         {
                             try
                             {
-                                identityPosition = reader.GetOrdinal(ctc.ColumnName);
-                                ctc.ColumnCollation = reader.GetValue(identityPosition) == System.DBNull.Value
+                                columnOrdinal = reader.GetOrdinal(ctc.ColumnName);
+                                ctc.ColumnCollation = reader.GetValue(columnOrdinal) == System.DBNull.Value
                                     ? "SQL_Latin1_General_CP1_CS_AS"
-                                    : reader.GetValue(identityPosition).ToString();
+                                    : reader.GetValue(columnOrdinal).ToString();
                             }
                             catch (Exception)
                             {
@@ -3744,7 +3744,7 @@ namespace MireRex.SSMSTools2019.UI
                     reader.Dispose();
 
                     command.Dispose();
-                    identityPosition = -1;
+                    columnOrdinal = -1;
                     RetrievingCollationsValue = RetrievingCollationsValue + 1;
                 }
                 connection.Close();
@@ -3782,7 +3782,7 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     GC.ReRegisterForFinalize(returnColumnNames);
                 }
-                GC.ReRegisterForFinalize(identityPosition);
+                GC.ReRegisterForFinalize(columnOrdinal);
             }
             return isSuccessfull;
         }
@@ -3800,7 +3800,7 @@ namespace MireRex.SSMSTools2019.UI
             SqlDataReader reader = null;
             int schemaOrdinal = 0;
             int tableOrdinal = 1;
-            int importOrder = 2;
+            int importOrderOrdinal = 2;
             try
             {
                 connection = new SqlConnection(_connectionString);
@@ -3841,15 +3841,15 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     schemaOrdinal = reader.GetOrdinal("TABLE_SCHEMA");
                     tableOrdinal = reader.GetOrdinal("TABLE_NAME");
-                    importOrder = reader.GetOrdinal("NR_TableImportOrder");
+                    importOrderOrdinal = reader.GetOrdinal("NR_TableImportOrder");
                     while (reader.Read())
                     {
                         TablesList.Find(
                             item =>
                                 item.CompareToDBInfo(reader.GetValue(schemaOrdinal), reader.GetValue(tableOrdinal)))
-                            .TableImportOrder = reader.GetValue(importOrder) == System.DBNull.Value
+                            .TableImportOrder = reader.GetValue(importOrderOrdinal) == System.DBNull.Value
                                 ? long.MaxValue
-                                : Convert.ToInt64(reader.GetValue(importOrder).ToString());
+                                : Convert.ToInt64(reader.GetValue(importOrderOrdinal).ToString());
                         SettingImportOrderValue = SettingImportOrderValue + 1;
                     }
                     isSuccessfull = true;
@@ -3901,7 +3901,7 @@ namespace MireRex.SSMSTools2019.UI
                 }
                 GC.ReRegisterForFinalize(schemaOrdinal);
                 GC.ReRegisterForFinalize(tableOrdinal);
-                GC.ReRegisterForFinalize(importOrder);
+                GC.ReRegisterForFinalize(importOrderOrdinal);
             }
             return isSuccessfull;
         }
@@ -3945,8 +3945,8 @@ namespace MireRex.SSMSTools2019.UI
         {
             bool isSuccessfull = true;
             SqlConnection connection = null;
-            int colID = -1;
-            int lastColID = -1;
+            int firstColumnIndex = -1;
+            int lastColumnIndex = -1;
             CopyBinaryValues cbv = null;
             CopyBooleanValues cbolv = null;
             CopyDateTimeValues cdtv = null;
@@ -3966,18 +3966,18 @@ namespace MireRex.SSMSTools2019.UI
 
                 foreach (MireRex.SSMSTools2019.SaveFiles.Data.CopyTables ct in TableUsedToImport)
                 {
-                    #region Import Rick Data and Functions
+                    #region Import Raw Data and Functions
 
                     ImportStatusOf = string.Format("Import Status Of [{0}].[{1}]:", ct.TableSchema, ct.TableName);
                     isSuccessfull = CreateDependentFunctions(ref connection, ct.TableSchemaID, ct.TableID);
 
-                    colID = _tablesColumnsList.FindIndex(
+                    firstColumnIndex = _tablesColumnsList.FindIndex(
                         item => item.TableID == ct.TableID);
-                    lastColID = _tablesColumnsList.FindLastIndex(
+                    lastColumnIndex = _tablesColumnsList.FindLastIndex(
                         item => item.TableID == ct.TableID);
 
                     isSuccessfull = CreateTemporaryTable(ref connection, MireRex.SSMSTools2019.SaveFiles.Data.CopyTablesColumns.GetCreateTableScript(
-                        _tablesColumnsList.GetRange(colID, lastColID - colID + 1), ct.IsTableExisting, _typeList));
+                        _tablesColumnsList.GetRange(firstColumnIndex, lastColumnIndex - firstColumnIndex + 1), ct.IsTableExisting, _typeList));
 
                     if (isSuccessfull)
                     {
@@ -4048,7 +4048,7 @@ namespace MireRex.SSMSTools2019.UI
                         {
                             isSuccessfull = InsertRawData(ref connection, ref cbv, ref cbolv, ref cdtv, ref cnv, ref csv,
                                 ct.TableSchema, ct.TableName, ct.IsTableExisting,
-                                _tablesColumnsList.GetRange(colID, lastColID - colID + 1));
+                                _tablesColumnsList.GetRange(firstColumnIndex, lastColumnIndex - firstColumnIndex + 1));
                         }
                     }
 
@@ -4063,7 +4063,7 @@ namespace MireRex.SSMSTools2019.UI
                             if (ct.IsInsertRequired || ct.IsUpdateRequired)
                             {
                                 isSuccessfull = ProcessRawData(ref connection, ct.TableSchema, ct.TableName, ct.IsInsertRequired, ct.IsUpdateRequired,
-                            ct.IsDeleteRequired, _tablesColumnsList.GetRange(colID, lastColID - colID + 1));
+                            ct.IsDeleteRequired, _tablesColumnsList.GetRange(firstColumnIndex, lastColumnIndex - firstColumnIndex + 1));
                             }
                         }
                     }
@@ -4111,14 +4111,14 @@ namespace MireRex.SSMSTools2019.UI
                     {
                         #region Delete
 
-                        colID = _tablesColumnsList.FindIndex(
+                        firstColumnIndex = _tablesColumnsList.FindIndex(
                             item => item.TableID == ct.TableID);
-                        lastColID = _tablesColumnsList.FindLastIndex(
+                        lastColumnIndex = _tablesColumnsList.FindLastIndex(
                             item => item.TableID == ct.TableID);
                         if (ct.IsDeleteRequired && ct.IsTableExisting)
                         {
                             isSuccessfull = ProcessRawDataDelete(ref connection, ct.TableSchema, ct.TableName,
-                                _tablesColumnsList.GetRange(colID, lastColID - colID + 1));
+                                _tablesColumnsList.GetRange(firstColumnIndex, lastColumnIndex - firstColumnIndex + 1));
                             ImportingTablesValue = ImportingTablesValue + 1;
                         }
 
@@ -4189,8 +4189,8 @@ namespace MireRex.SSMSTools2019.UI
                     }
                     connection.Dispose();
                 }
-                GC.ReRegisterForFinalize(lastColID);
-                GC.ReRegisterForFinalize(colID);
+                GC.ReRegisterForFinalize(lastColumnIndex);
+                GC.ReRegisterForFinalize(firstColumnIndex);
             }
             return isSuccessfull;
         }
@@ -4235,7 +4235,7 @@ namespace MireRex.SSMSTools2019.UI
                         if (!ctc.IsComputed)
                         {
                             GetDistinctValue(ref command, string.Format("@MM_{0} ", ctc.ColumnName.Replace(" ", "_")),
-                                (object[])ctv.GetValue(line, ctc.OrdinalPosition), ctc.DataTypeID);
+                                ctv.GetValue(line, ctc.OrdinalPosition), ctc.DataTypeID);
                         }
                     }
                     command.ExecuteNonQuery();

@@ -7,7 +7,7 @@ using Microsoft.VisualStudio.Shell;
 
 using MireRex.SSMSTools2019.SaveFiles;
 using Icon = System.Drawing.Icon;
-using MsIcon = MireRex.SSMSTools2019.UI.Support.IconConverter;
+using IconConverter = MireRex.SSMSTools2019.UI.Support.IconConverter;
 
 namespace MireRex.SSMSTools2019.UI
 {
@@ -42,7 +42,7 @@ namespace MireRex.SSMSTools2019.UI
             // saves that one.
             this._crudConfiguration = Configuration;
             this._package           = Package;
-            this.Icon               = MsIcon.ConvertToImageSorce(Icon);
+            this.Icon               = IconConverter.ConvertToImageSorce(Icon);
             this.ShowDialog();
         }
 
@@ -487,8 +487,7 @@ namespace MireRex.SSMSTools2019.UI
             {
                 // IsChecked is a nullable Boolean, so it is compared with true and null counts as
                 // not checked.
-                Boolean dFile = this.rdoDifferentFiles.IsChecked == true;
-                if (dFile == true)
+                if (this.rdoDifferentFiles.IsChecked == true)
                 {
                     _crudConfiguration.IsCreationDifferentFiles = true;
                 }

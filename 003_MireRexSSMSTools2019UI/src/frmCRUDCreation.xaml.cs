@@ -11,7 +11,7 @@ using MireRex.SSMSTools2019.SaveFiles.Data;
 using MireRex.SSMSTools2019.UI.Data;
 using MireRex.SSMSTools2019.UI.Support;
 using Icon = System.Drawing.Icon;
-using MsIcon = MireRex.SSMSTools2019.UI.Support.IconConverter;
+using IconConverter = MireRex.SSMSTools2019.UI.Support.IconConverter;
 
 namespace MireRex.SSMSTools2019.UI
 {
@@ -69,7 +69,7 @@ namespace MireRex.SSMSTools2019.UI
         public void StartWindow(Package Package, Icon Icon)
         {
             this._package = Package;
-            this.Icon     = MsIcon.ConvertToImageSorce(Icon);
+            this.Icon     = IconConverter.ConvertToImageSorce(Icon);
             this.ShowDialog();
         }
 

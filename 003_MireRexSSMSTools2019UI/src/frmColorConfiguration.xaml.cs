@@ -151,7 +151,7 @@ namespace MireRex.SSMSTools2019.UI
                 lgbr.GradientStops = gscol;
 
                 txtPreview.Background = lgbr;
-                txtPreview.Foreground = (SolidColorBrush)new SolidColorBrush(RCPTextColor.SelectedColor);
+                txtPreview.Foreground = new SolidColorBrush(RCPTextColor.SelectedColor);
 
             }
             catch (Exception ex)

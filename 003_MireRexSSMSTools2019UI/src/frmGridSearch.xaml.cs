@@ -561,7 +561,7 @@ namespace MireRex.SSMSTools2019.UI
         private void UpdateGridSearchHistory()
         {
             string searchTextState = default;
-            bool seachMode = false;
+            bool searchForEnabledState = false;
             try
             {
                 // The text is added and saved before rebinding, so the dropdown lists it.
@@ -571,12 +571,12 @@ namespace MireRex.SSMSTools2019.UI
                 // reselected afterwards, and the enabled state is restored so a box disabled for a
                 // running search stays disabled.
                 searchTextState = this.cmbSearchFor.Text;
-                seachMode = this.cmbSearchFor.IsEnabled;
+                searchForEnabledState = this.cmbSearchFor.IsEnabled;
                 this.cmbSearchFor.IsEnabled = true;
                 this.cmbSearchFor.ItemsSource = _gridSearchHistory.SearchTexts;
                 this.cmbSearchFor.Items.Refresh();
                 this.cmbSearchFor.SelectedValue = searchTextState;
-                this.cmbSearchFor.IsEnabled = seachMode;
+                this.cmbSearchFor.IsEnabled = searchForEnabledState;
             }
             catch (System.Exception ex)
             {
@@ -588,7 +588,7 @@ namespace MireRex.SSMSTools2019.UI
                 {
                     System.GC.ReRegisterForFinalize(searchTextState);
                 }
-                System.GC.ReRegisterForFinalize(seachMode);
+                System.GC.ReRegisterForFinalize(searchForEnabledState);
             }
         }
         /// <summary>

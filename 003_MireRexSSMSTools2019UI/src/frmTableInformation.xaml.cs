@@ -9,7 +9,7 @@ using Microsoft.VisualStudio.Shell;
 
 using MireRex.SSMSTools2019.UI.TableInformationModel;
 using Icon = System.Drawing.Icon;
-using MsIcon = MireRex.SSMSTools2019.UI.Support.IconConverter;
+using IconConverter = MireRex.SSMSTools2019.UI.Support.IconConverter;
 
 namespace MireRex.SSMSTools2019.UI
 {
@@ -39,7 +39,7 @@ namespace MireRex.SSMSTools2019.UI
                                 string TableInformationIndexesColumns, string TableInformationTriggers)
         {
             _package = Package;
-            this.Icon = MsIcon.ConvertToImageSorce(Icon);
+            this.Icon = IconConverter.ConvertToImageSorce(Icon);
             try
             {
                 using (SqlConnection connection = new SqlConnection(ConnectionString))

@@ -116,7 +116,7 @@ namespace MireRex.SSMSTools2019.UI
         if (result == System.Windows.Forms.DialogResult.OK
           || result == System.Windows.Forms.DialogResult.Yes)
         {
-          // Written to the text box, which is bound to FileLocation with PropertyChanged, so the
+          // Written to the text box, which is bound to FinalFileLocation with PropertyChanged, so the
           // view model receives the path through the binding.
           txtFileLocation.Text = MVVMData.SaveFileDialog.FileName;
         }

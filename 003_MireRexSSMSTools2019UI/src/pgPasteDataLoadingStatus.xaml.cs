@@ -32,21 +32,21 @@ namespace MireRex.SSMSTools2019.UI
     /// The getter calls Content.ToString(), so it throws if Content has been set to null. The same
     /// holds for the other three status descriptions.
     /// </summary>
-    public String DecriptionStatusDescription { get => lblDecriptionStatusDescription.Content.ToString(); set => lblDecriptionStatusDescription.Content = (String)value; }
+    public String DecriptionStatusDescription { get => lblDecriptionStatusDescription.Content.ToString(); set => lblDecriptionStatusDescription.Content = value; }
 
     // Decompression
     public double DecompressionProgressValue { get => prbDecompression.Value; set => prbDecompression.Value = value; }
     public double DecompressionProgressMaximum { get => prbDecompression.Maximum; set => prbDecompression.Maximum = value; }
-    public String DecompressionStatusDescription { get => lblDecompressionStatusDescription.Content.ToString(); set => lblDecompressionStatusDescription.Content = (String)value; }
+    public String DecompressionStatusDescription { get => lblDecompressionStatusDescription.Content.ToString(); set => lblDecompressionStatusDescription.Content = value; }
 
     // Schemas loading
     public double SchemasLoadingProgressValue { get => prbSchemasLoading.Value; set => prbSchemasLoading.Value = value; }
     public double SchemasLoadingProgressMaximum { get => prbSchemasLoading.Maximum; set => prbSchemasLoading.Maximum = value; }
-    public String SchemasLoadingStatusDescription { get => lblSchemasLoadingStatusDescription.Content.ToString(); set => lblSchemasLoadingStatusDescription.Content = (String)value; }
+    public String SchemasLoadingStatusDescription { get => lblSchemasLoadingStatusDescription.Content.ToString(); set => lblSchemasLoadingStatusDescription.Content = value; }
 
     // Table loading
     public double TableLoadingProgressValue { get => prbTableLoading.Value; set => prbTableLoading.Value = value; }
     public double TableLoadingProgressMaximum { get => prbTableLoading.Maximum; set => prbTableLoading.Maximum = value; }
-    public String TableLoadingStatusDescription { get => lblTableLoadingStatusDescription.Content.ToString(); set => lblTableLoadingStatusDescription.Content = (String)value; }
+    public String TableLoadingStatusDescription { get => lblTableLoadingStatusDescription.Content.ToString(); set => lblTableLoadingStatusDescription.Content = value; }
   }
 }

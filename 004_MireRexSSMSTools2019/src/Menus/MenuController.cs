@@ -37,7 +37,7 @@ namespace MireRex.SSMSTools2019.Menus
             int OBJECT_TYPE_Idx = 0;
             int OBJECT_NAME_Idx = 1;
             int OBJECT_SCHEMA_Idx = 2;
-            string strCleanProgrammabilityName = null;
+            string strProgrammabilityType = null;
             string strProgrammabilityCall = null;
 
             try
@@ -109,20 +109,20 @@ namespace MireRex.SSMSTools2019.Menus
                                 strProgrammabilityName = !string.IsNullOrEmpty(Data.GetString(OBJECT_NAME_Idx)) ? Data.GetString(OBJECT_NAME_Idx) : strProgrammabilityName;
                                 // This holds the object's type code, not a name. Only "fn", "tf"
                                 // and "p" are handled further down.
-                                strCleanProgrammabilityName = !string.IsNullOrEmpty(Data.GetString(OBJECT_TYPE_Idx)) ? Data.GetString(OBJECT_TYPE_Idx) : "";
+                                strProgrammabilityType = !string.IsNullOrEmpty(Data.GetString(OBJECT_TYPE_Idx)) ? Data.GetString(OBJECT_TYPE_Idx) : "";
                             }
                             // The query returns two result sets: the object row first, then its
                             // parameters. This call moves the same reader on to the parameter rows
                             // that the Get...Call helpers read, so it must come before the switch.
                             Data.NextResult();
 
-                            if (!string.IsNullOrEmpty(strCleanProgrammabilityName))
+                            if (!string.IsNullOrEmpty(strProgrammabilityType))
                             {
-                                if (strCleanProgrammabilityName.Trim().Length > 0)
+                                if (strProgrammabilityType.Trim().Length > 0)
                                 {
                                     // The match ignores surrounding spaces and letter case. Any
                                     // other type code is reported as an error.
-                                    switch (strCleanProgrammabilityName.Trim().ToLower())
+                                    switch (strProgrammabilityType.Trim().ToLower())
                                     {
                                         case "fn":
                                             strProgrammabilityCall = GetScalarFuncionCall(strSchemaName, strProgrammabilityName, ref Data);
@@ -188,8 +188,8 @@ namespace MireRex.SSMSTools2019.Menus
                     GC.ReRegisterForFinalize(strSchemaName);
                 if (strProgrammabilityName != null)
                     GC.ReRegisterForFinalize(strProgrammabilityName);
-                if (strCleanProgrammabilityName != null)
-                    GC.ReRegisterForFinalize(strCleanProgrammabilityName);
+                if (strProgrammabilityType != null)
+                    GC.ReRegisterForFinalize(strProgrammabilityType);
                 GC.ReRegisterForFinalize(OBJECT_TYPE_Idx);
                 GC.ReRegisterForFinalize(OBJECT_NAME_Idx);
                 GC.ReRegisterForFinalize(OBJECT_SCHEMA_Idx);

@@ -317,7 +317,7 @@ namespace MireRex.SSMSTools2019.Menus
             try
             {
                 objectExplorer = (IObjectExplorerService)ServiceProvider.GetService(typeof(IObjectExplorerService));
-                _oeThreeViewController.StartController(ref objectExplorer, ref _oemController);
+                _oeTreeViewController.StartController(ref objectExplorer, ref _oemController);
                 objectExplorer.GetSelectedNodes(out nodeCount, out nodes);
 
                 if (nodeCount > 0 && nodes[0] != null && nodes[0].Context != null)

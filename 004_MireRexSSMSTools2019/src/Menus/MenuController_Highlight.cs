@@ -66,7 +66,7 @@ namespace MireRex.SSMSTools2019.Menus
         /// </summary>
         private static List<ObjectExplorer.ObjectExplorerMenuController> _oemController = null;
 
-        private static ObjectExplorer.ObjectExplorerTreeViewController _oeThreeViewController = null;
+        private static ObjectExplorer.ObjectExplorerTreeViewController _oeTreeViewController = null;
         #endregion
 
         #region **** Menu Handles ****

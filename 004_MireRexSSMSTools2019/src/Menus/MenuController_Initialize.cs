@@ -79,7 +79,7 @@ namespace MireRex.SSMSTools2019.Menus
                     _highlightControllers = new List<HighlightController>();
                     _gridResultController = new List<GridResultController>();
                     _oemController = new List<ObjectExplorerMenuController>();
-                    _oeThreeViewController = new ObjectExplorerTreeViewController();
+                    _oeTreeViewController = new ObjectExplorerTreeViewController();
                     _crudConditions = new CRUDConfiguration();
                     _crudConditions.Load();
                     // From here on, any change to the highlight configuration refreshes the marker

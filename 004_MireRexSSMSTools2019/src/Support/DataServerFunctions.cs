@@ -12,7 +12,7 @@ namespace MireRex.SSMSTools2019.Support {
 
             try {
                 connectionString = GetConnectionString(scriptFactory, database, databaseOverScriptFactory);
-                sqlConnection = new System.Data.SqlClient.SqlConnection(connectionString.ToString());
+                sqlConnection = new System.Data.SqlClient.SqlConnection(connectionString);
             } catch (Exception ex) {
                 throw ex;
             }
@@ -26,7 +26,7 @@ namespace MireRex.SSMSTools2019.Support {
 
             try {
                 connectionString = GetConnectionString(ConnecitonInfo, database, databaseOverScriptFactory);
-                sqlConnection = new System.Data.SqlClient.SqlConnection(connectionString.ToString());
+                sqlConnection = new System.Data.SqlClient.SqlConnection(connectionString);
             } catch (Exception ex) {
                 throw ex;
             }

@@ -150,10 +150,10 @@ namespace MireRex.SSMSTools2019.Menus.ObjectExplorer
             {
                 if( OnClickEvent != null)
                 {
-                    // Server, database, table and schema come from the selected node's context,
+                    // Server, database, schema and table come from the selected node's context,
                     // and the connection string is built for that database.
-                    DataServerFunctions.GetContextInformation(Parent.Context, out serverName, out databaseName,out tableName, out schemaName);
-                    OnClickEvent(serverName, databaseName, tableName, schemaName , DataServerFunctions.GetConnectionString(Parent.Connection , databaseName,true ));
+                    DataServerFunctions.GetContextInformation(Parent.Context, out serverName, out databaseName,out schemaName, out tableName);
+                    OnClickEvent(serverName, databaseName, schemaName, tableName , DataServerFunctions.GetConnectionString(Parent.Connection , databaseName,true ));
                 }
             }
             catch (Exception ex)

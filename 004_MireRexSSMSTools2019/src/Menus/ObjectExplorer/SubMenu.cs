@@ -59,10 +59,10 @@ namespace MireRex.SSMSTools2019.Menus.ObjectExplorer
                 {
                     // The context and connection come from the parent RootMenu's Parent, so the
                     // parent must be attached before a click.
-                    DataServerFunctions.GetContextInformation(_parent.Parent.Context, out serverName, out databaseName, out tableName, out schemaName);
-                    // The handler gets server, database, table, schema and a connection string for
+                    DataServerFunctions.GetContextInformation(_parent.Parent.Context, out serverName, out databaseName, out schemaName, out tableName);
+                    // The handler gets server, database, schema, table and a connection string for
                     // that database.
-                    OnClickEvent(serverName, databaseName, tableName, schemaName, DataServerFunctions.GetConnectionString(_parent.Parent.Connection, databaseName, true));
+                    OnClickEvent(serverName, databaseName, schemaName, tableName, DataServerFunctions.GetConnectionString(_parent.Parent.Connection, databaseName, true));
                 }
             }
             catch (Exception ex)

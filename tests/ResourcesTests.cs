@@ -35,8 +35,8 @@ namespace MireRex.SSMSTools2019.Tests
             var columns = new List<CopyTablesColumns> { new CopyTablesColumns { ColumnName = "Name" }, new CopyTablesColumns { ColumnName = "O'Note" } };
             var primaryKey = new List<CopyPrimaryKey>
             {
-                new CopyPrimaryKey { TableSchema = "dbo", TableName = "Orders", PrimaryKeyName = "PK_Orders", ColumnName = "Id" },
-                new CopyPrimaryKey { TableSchema = "dbo", TableName = "Orders", PrimaryKeyName = "PK_Orders", ColumnName = "Line" }
+                new CopyPrimaryKey { TableSchema = "dbo", TableName = "Order's", PrimaryKeyName = "PK_Order's", ColumnName = "Id" },
+                new CopyPrimaryKey { TableSchema = "dbo", TableName = "Order's", PrimaryKeyName = "PK_Order's", ColumnName = "Line]1" }
             };
             string[] collation = CopyTablesColumns.GetCollationDiscoveryColumnScript(columns);
             string[] noCollation = CopyTablesColumns.GetCollationDiscoveryColumnScript(new List<CopyTablesColumns>());
@@ -53,7 +53,7 @@ namespace MireRex.SSMSTools2019.Tests
             yield return Pair("ProcedureAndFunctionInfo", string.Format(Resource("ProcedureAndFunctionInfo"), "@SelectedSchema", "@SelectedObject"));
             yield return Pair("PasteCollationDiscovery", string.Format(Resource("PasteCollationDiscovery"), "dbo", "Orders", collation[0], collation[1]));
             yield return Pair("PasteCollationDiscovery (no string column)", string.Format(Resource("PasteCollationDiscovery"), "dbo", "Orders", noCollation[0], noCollation[1]));
-            yield return Pair("PasteCreatePrimaryKeyScript", CopyPrimaryKey.GetCreatePrimaryKeyScript(primaryKey, "dbo", "Orders", Resource("PasteCreatePrimaryKeyScript")));
+            yield return Pair("PasteCreatePrimaryKeyScript", CopyPrimaryKey.GetCreatePrimaryKeyScript(primaryKey, "dbo", "Order's", Resource("PasteCreatePrimaryKeyScript")));
             // Run for every table: without a key its guard skips the EXEC, whose text is then not T-SQL.
             yield return Pair("PasteCreatePrimaryKeyScript (no key)", CopyPrimaryKey.GetCreatePrimaryKeyScript(new List<CopyPrimaryKey>(), "dbo", "Heap", Resource("PasteCreatePrimaryKeyScript")), false);
             yield return Pair("PasteCreateAssembly", Resource("PasteCreateAssembly"));

@@ -44,6 +44,11 @@ namespace MireRex.SSMSTools2019.Tests {
             string temporary = CopyTablesColumns.GetCreateTableScript(Columns(), true);
             Assert.StartsWith("CREATE TABLE [#MM_dboOrders](", temporary);
             Assert.DoesNotContain("Twice", temporary);
+            // The insert binds each column under a parameter of its own, whatever its name holds.
+            string insert = CopyTablesColumns.GetInsertTableScript(new List<CopyTablesColumns> {
+                new CopyTablesColumns { TableSchema = "dbo", TableName = "Orders", ColumnName = "Unit Price", OrdinalPosition = 1 },
+                new CopyTablesColumns { TableSchema = "dbo", TableName = "Orders", ColumnName = "Unit_Price", OrdinalPosition = 2 } }, false);
+            Assert.EndsWith("VALUES (@MM_1 , @MM_2);", insert);
         }
 
         [Fact]

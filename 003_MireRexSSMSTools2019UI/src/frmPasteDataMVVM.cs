@@ -2307,8 +2307,10 @@ namespace MireRex.SSMSTools2019.UI
                         _checkConstraintsList.FindAll(
                             item => item.TableSchema == TableSchema && item.TableName == TableName && item.IsSelected))
                     {
-                        commandText = string.Format(_createCheckConstraintScript, ccItem.TableSchema, ccItem.TableName,
-                            ccItem.CheckConstraintName, ccItem.CheckConstraintDefinitionScript);
+                        // The names stand in bracketed identifiers inside string literals.
+                        commandText = string.Format(_createCheckConstraintScript, EscapeSqlLiteral(EscapeSqlIdentifier(ccItem.TableSchema)),
+                            EscapeSqlLiteral(EscapeSqlIdentifier(ccItem.TableName)),
+                            EscapeSqlLiteral(EscapeSqlIdentifier(ccItem.CheckConstraintName)), ccItem.CheckConstraintDefinitionScript);
                         command = new SqlCommand(commandText, Connection);
                         command.CommandTimeout = 0;
                         command.ExecuteNonQuery();
@@ -2555,10 +2557,14 @@ namespace MireRex.SSMSTools2019.UI
                             #region Execute SQL Command
 
                             command.Clear();
-                            command.AppendFormat(_createForeignKeyScript, cfk.TableSchema, cfk.TableName,
-                                cfk.ReferentiedTableSchema, cfk.ReferentiedTableName, cfk.ForeignKeyName,
-                                fkColumns.ToString(), rfkColumns.ToString(), fkColumnsBracket.ToString(),
-                                rfkColumnsBracket.ToString(), columnCount, cfk.NoCheckScript, cfk.DeleteCascadeScript,
+                            // The names and bracketed column lists stand inside string literals.
+                            command.AppendFormat(_createForeignKeyScript, EscapeSqlLiteral(EscapeSqlIdentifier(cfk.TableSchema)),
+                                EscapeSqlLiteral(EscapeSqlIdentifier(cfk.TableName)),
+                                EscapeSqlLiteral(EscapeSqlIdentifier(cfk.ReferentiedTableSchema)),
+                                EscapeSqlLiteral(EscapeSqlIdentifier(cfk.ReferentiedTableName)),
+                                EscapeSqlLiteral(EscapeSqlIdentifier(cfk.ForeignKeyName)),
+                                fkColumns.ToString(), rfkColumns.ToString(), EscapeSqlLiteral(fkColumnsBracket.ToString()),
+                                EscapeSqlLiteral(rfkColumnsBracket.ToString()), columnCount, cfk.NoCheckScript, cfk.DeleteCascadeScript,
                                 cfk.UpdateCascadeScript);
 
                             sqlCommand = new SqlCommand(command.ToString(), Connection);
@@ -2709,11 +2715,14 @@ namespace MireRex.SSMSTools2019.UI
                             #region Execute SQL Command
 
                             command.Clear();
-                            command.AppendFormat(_createIndexScript, ci.TableSchema, ci.TableName,
+                            // The names and bracketed column lists stand inside string literals.
+                            command.AppendFormat(_createIndexScript, EscapeSqlLiteral(EscapeSqlIdentifier(ci.TableSchema)),
+                                EscapeSqlLiteral(EscapeSqlIdentifier(ci.TableName)),
                                 ci.IsUnique ? 1 : 0,
-                                ci.IndexName, indexColumns.ToString(), nonIncludedColumns.ToString(), columnCount,
+                                EscapeSqlLiteral(EscapeSqlIdentifier(ci.IndexName)), indexColumns.ToString(),
+                                EscapeSqlLiteral(nonIncludedColumns.ToString()), columnCount,
                                 includedColumns.ToString().Trim().Length > 0
-                                    ? string.Format(" INCLUDE({0})", includedColumns.ToString())
+                                    ? string.Format(" INCLUDE({0})", EscapeSqlLiteral(includedColumns.ToString()))
                                     : "",
                                 !string.IsNullOrEmpty(whereClausure) ? string.Format(" WHERE {0}", whereClausure) : "");
 
@@ -3694,7 +3703,8 @@ namespace MireRex.SSMSTools2019.UI
                                 item.TableName == TableUsedToImport[tbIdn].TableName && item.CopyDataType == 's'));
 
                     command = new SqlCommand(
-                        string.Format(_collationDiscoveryScript, TableUsedToImport[tbIdn].TableSchema, TableUsedToImport[tbIdn].TableName,
+                        string.Format(_collationDiscoveryScript, EscapeSqlLiteral(TableUsedToImport[tbIdn].TableSchema),
+                            EscapeSqlLiteral(TableUsedToImport[tbIdn].TableName),
                             returnColumnNames[0], returnColumnNames[1]), connection);
                     command.CommandTimeout = 0;
 
@@ -4234,7 +4244,7 @@ namespace MireRex.SSMSTools2019.UI
                     {
                         if (!ctc.IsComputed)
                         {
-                            GetDistinctValue(ref command, string.Format("@MM_{0} ", ctc.ColumnName.Replace(" ", "_")),
+                            GetDistinctValue(ref command, string.Format("@MM_{0} ", ctc.OrdinalPosition),
                                 ctv.GetValue(line, ctc.OrdinalPosition), ctc.DataTypeID);
                         }
                     }

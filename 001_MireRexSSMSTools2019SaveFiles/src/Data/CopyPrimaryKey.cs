@@ -373,16 +373,16 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                         columns.Append(",");
                     }
 
-                    // Names are wrapped in brackets without escaping any "]" inside them.
-                    columns.AppendFormat("[{0}]", item.ColumnName);
+                    // Names stand in brackets inside string literals, so "]" and "'" are doubled.
+                    columns.AppendFormat("[{0}]", item.ColumnName?.Replace("]", "]]").Replace("'", "''"));
                 }
 
                 // With no matching rows, the key name is null and the column list is empty, and
                 // the script is still formatted.
                 result = string.Format(PrimaryKeyCreateScript,
-                                       TableSchema,
-                                       TableName,
-                                       keyName,
+                                       TableSchema?.Replace("]", "]]").Replace("'", "''"),
+                                       TableName?.Replace("]", "]]").Replace("'", "''"),
+                                       keyName?.Replace("]", "]]").Replace("'", "''"),
                                        columns.ToString());
             }
             catch (Exception ex)

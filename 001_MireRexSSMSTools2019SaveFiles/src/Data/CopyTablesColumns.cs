@@ -777,11 +777,10 @@ namespace MireRex.SSMSTools2019.SaveFiles.Data
                             sbValues.Append(", ");
                         }
 
-                        // Parameter names replace only spaces with underscores. For example,
-                        // "Order Date" becomes @MM_Order_Date. The caller must bind parameters
-                        // under the same rule, and two names that differ only by space versus
-                        // underscore map to one parameter.
-                        sbValues.AppendFormat("@MM_{0} ", _columnItem.ColumnName.Replace(" ", "_"));
+                        // Parameter names take the column's ordinal position, so any column name
+                        // gives a valid and distinct name. For example, the third column becomes
+                        // @MM_3. The caller must bind parameters under the same rule.
+                        sbValues.AppendFormat("@MM_{0} ", _columnItem.OrdinalPosition);
 
                         _first = false;
                     }

@@ -13,7 +13,7 @@ namespace MireRex.SSMSTools2019.Tests {
             Directory.CreateDirectory(extensions);
             try {
                 string folder = Path.Combine(extensions, "MireRex_SSMSTools2019");
-                CustomActions.InstallPackage();
+                Assert.Equal(1u, CustomActions.InstallPackage());
                 byte[] manifest = File.ReadAllBytes(Path.Combine(folder, "extension.vsixmanifest"));
                 Assert.Contains("<VsPackage>MireRex.SSMSTools2019.pkgdef</VsPackage>", Encoding.UTF8.GetString(manifest));
                 byte[] pkgdef = File.ReadAllBytes(Path.Combine(folder, "MireRex.SSMSTools2019.pkgdef"));
@@ -26,6 +26,11 @@ namespace MireRex.SSMSTools2019.Tests {
                 CustomActions.UninstallPackage();
                 Assert.False(Directory.Exists(folder));
                 Assert.True(Directory.Exists(extensions));
+
+                // A file where the add-in's folder goes: nothing can be written, and the install says so.
+                File.WriteAllText(folder, "");
+                Assert.Equal(0u, CustomActions.InstallPackage());
+                File.Delete(folder);
             } finally {
                 if (madeRoot) Directory.Delete(root, true);
             }

@@ -28,9 +28,11 @@ namespace MireRex.SSMSTools2019.SetupActions
       {
         // A missing argument throws IndexOutOfRangeException, which the catch below swallows.
         // Surrounding spaces are ignored. Any value other than "1" or "2" does nothing.
+        // A failed install ends the program with exit code 1, so the setup stops instead of
+        // going on without the add-in.
         if (args[0].Trim().Equals("1", StringComparison.InvariantCultureIgnoreCase))
         {
-          InstallPackage();
+          Environment.ExitCode = InstallPackage() == 1 ? 0 : 1;
         }
         if (args[0].Trim().Equals("2", StringComparison.InvariantCultureIgnoreCase))
         {
@@ -55,7 +57,7 @@ namespace MireRex.SSMSTools2019.SetupActions
       try
       {
         // A null path, meaning the studio was not found, makes Directory.Exists return false.
-        // CreateDirectory(null) then throws, the catch swallows it, and nothing is written.
+        // CreateDirectory(null) then throws, the catch returns 0, and nothing is written.
         strInstallPackagePath = GetInstallPackagePath();
         if (!Directory.Exists(strInstallPackagePath))
         {
@@ -70,10 +72,11 @@ namespace MireRex.SSMSTools2019.SetupActions
       }
       catch (Exception ex)
       {
-        //If something fails it returns "success"
+        //If something fails it returns 0
+        return 0;
       }
 
-      // 1 is returned on every path, including when nothing was written.
+      // 1 is returned only when both files were written.
       return 1;
     }
 

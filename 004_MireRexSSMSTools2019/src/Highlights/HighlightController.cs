@@ -634,11 +634,12 @@ namespace MireRex.SSMSTools2019.Highlights
         /// If the active document's text differs from the text of the view held here, trimmed on
         /// both sides, the controller assumes the active view has changed. It then moves its
         /// handlers and layers to the new view. Handlers are removed before _wpfView is replaced,
-        /// because removal has to target the old view. All text lists are rebuilt empty by
-        /// CreateAllAdornments, so marked texts are not carried over to the new view.
+        /// because removal has to target the old view. CreateAllAdornments rebuilds the text lists
+        /// empty, so the marked texts are put back and the callers draw them on the new view.
         /// </summary>
         private void ReStartInstance(string CurrentText)
         {
+            List<List<string>> CurrentSelectedTexts = _selectedTexts;
             try
             {
                 if (CurrentText.Trim() != _wpfView.TextSnapshot.GetText().Trim())
@@ -649,6 +650,7 @@ namespace MireRex.SSMSTools2019.Highlights
 
                     _wpfView = GetWPFView();
                     CreateAllAdornments();
+                    _selectedTexts = CurrentSelectedTexts;
 
                     _wpfView.Selection.SelectionChanged += new EventHandler(OnSelectionChanged);
                     _wpfView.LayoutChanged += new EventHandler<TextViewLayoutChangedEventArgs>(OnLayoutChanged);

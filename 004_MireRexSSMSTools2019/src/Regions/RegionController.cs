@@ -199,7 +199,9 @@ namespace MireRex.SSMSTools2019.Regions
                     i++;
                 }
 
-                if (window != null)
+                // Regions go into the active view, so an edit in a window that is no longer active
+                // waits for OnWindowActivated to apply them when it gets focus again.
+                if (window != null && window.Document.FullName.GetHashCode() == _applicationObject.ActiveDocument.FullName.GetHashCode())
                 {
                     if (window.ObjectKind == _windowTypeID)
                     {

@@ -201,7 +201,7 @@ namespace MireRex.SSMSTools2019.Regions
 
                 // Regions go into the active view, so an edit in a window that is no longer active
                 // waits for OnWindowActivated to apply them when it gets focus again.
-                if (window != null && window.Document.FullName.GetHashCode() == _applicationObject.ActiveDocument.FullName.GetHashCode())
+                if (window != null && FileHash == _applicationObject.ActiveDocument.FullName.GetHashCode())
                 {
                     if (window.ObjectKind == _windowTypeID)
                     {
